@@ -1,0 +1,10 @@
+public class dtgrades
+{
+    public static System.Data.DataTable dtgradesummary { get; set; }
+
+    public dtgrades()
+    {
+
+    }
+
+}
