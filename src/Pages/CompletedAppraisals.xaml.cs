@@ -769,7 +769,7 @@ namespace PerformanceAppraisal.Pages
 
             if (string.IsNullOrWhiteSpace(s[0].ToString()) || s[0].ToString() == "Submitted")//check if previous appraiser has completely filled the form
             {
-                PerformanceAppraisal.appraisee thisPerson = new PerformanceAppraisal.appraisee(s[5], s[6], s[7], s[8], s[9], s[10], s[13], s[15]);//create apraisee instance and binds appraisee column values
+                appraisee thisPerson = new appraisee(s[5], s[6], s[7], s[8], s[9], s[10], s[13], s[15]);//create apraisee instance and binds appraisee column values
                 AppraisalForm form = new AppraisalForm(Convert.ToInt32(s[1]), Convert.ToInt32(s[2]), Convert.ToInt32(s[3]), Convert.ToInt32(s[4]), thisPerson, stackGrid);//create form instance and assigns the variables to the instance
                 form.Owner = this.Parent as Window;
                 form.Show();

@@ -1,4 +1,3 @@
-using PerformanceAppraisal.ExportUsers;
 using System;
 using System.Data.SQLite;
 using System.Linq;

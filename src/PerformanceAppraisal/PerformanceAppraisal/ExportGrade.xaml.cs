@@ -472,7 +472,7 @@ namespace PerformanceAppraisal
 
                 DataTable group = new DataTable();
                 group.Columns.Add("Department");
-                var view1 = dt.AsEnumerable().Select(row => row.Field<string>("department")).Distinct().OrderBy(s => s);
+                var view1 = dt.AsEnumerable().Select(r => r.Field<string>("department")).Distinct().OrderBy(s => s);
 
                 if (view1.Any())
                 {
