@@ -42,7 +42,7 @@ namespace PerformanceAppraisal
                         }
                         try
                         {
-                            if (Encryption.Decrypt(reader[0].ToString(), "<PASSWORD_KEY>") != PasswordTxtbox.Password.Trim())
+                            if (Encryption.Decrypt(reader[0].ToString(), Encryption.pass) != PasswordTxtbox.Password.Trim())
                             {
                                 MessageBox.Show("Invalid Username/Password");
                                 return;

@@ -188,7 +188,7 @@ namespace PerformanceAppraisal
                             string recommend = reader[8].ToString();
                             try
                             {
-                                recommend = DataEncrypt.Decrypt(reader[8].ToString(), "<encryption-key>");
+                                recommend = DataEncrypt.Decrypt(reader[8].ToString(), DataEncrypt.pass);
                             }
                             catch
                             {
@@ -218,7 +218,7 @@ namespace PerformanceAppraisal
                             string total = reader[4].ToString();
                             try
                             {
-                                total = DataEncrypt.Decrypt(reader[4].ToString(), "<encryption-key>");
+                                total = DataEncrypt.Decrypt(reader[4].ToString(), DataEncrypt.pass);
                             }
                             catch
                             {
@@ -245,7 +245,7 @@ namespace PerformanceAppraisal
                             string percent = reader[5].ToString();
                             try
                             {
-                                percent = DataEncrypt.Decrypt(reader[5].ToString(), "<encryption-key>");
+                                percent = DataEncrypt.Decrypt(reader[5].ToString(), DataEncrypt.pass);
                             }
                             catch
                             {
@@ -277,7 +277,7 @@ namespace PerformanceAppraisal
                                 string rating = reader[6].ToString();
                                 try
                                 {
-                                    rating = DataEncrypt.Decrypt(reader[6].ToString(), "<encryption-key>");
+                                    rating = DataEncrypt.Decrypt(reader[6].ToString(), DataEncrypt.pass);
                                 }
                                 catch
                                 {
@@ -309,7 +309,7 @@ namespace PerformanceAppraisal
                                 string rating = reader[6].ToString();
                                 try
                                 {
-                                    rating = DataEncrypt.Decrypt(reader[6].ToString(), "<encryption-key>");
+                                    rating = DataEncrypt.Decrypt(reader[6].ToString(), DataEncrypt.pass);
                                 }
                                 catch
                                 {
@@ -353,7 +353,7 @@ namespace PerformanceAppraisal
                             string finalComment = reader[7].ToString();
                             try
                             {
-                                finalComment = DataEncrypt.Decrypt(reader[7].ToString(), "<encryption-key>");
+                                finalComment = DataEncrypt.Decrypt(reader[7].ToString(), DataEncrypt.pass);
                             }
                             catch
                             {
@@ -399,7 +399,7 @@ namespace PerformanceAppraisal
                     {
                         try
                         {
-                            row.SetField<string>(3, DataEncrypt.Decrypt(row[3].ToString(), "<encryption-key>"));
+                            row.SetField<string>(3, DataEncrypt.Decrypt(row[3].ToString(), DataEncrypt.pass));
                         }
                         catch { }
                     }
@@ -414,7 +414,7 @@ namespace PerformanceAppraisal
                     {
                         try
                         {
-                            row.SetField<string>(0, DataEncrypt.Decrypt(row[0].ToString(), "<encryption-key>"));
+                            row.SetField<string>(0, DataEncrypt.Decrypt(row[0].ToString(), DataEncrypt.pass));
                         }
                         catch { }
                     }

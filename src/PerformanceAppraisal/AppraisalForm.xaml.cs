@@ -178,7 +178,7 @@ namespace PerformanceAppraisal
 
                             if (g.Tag != null)
                             {
-                                ShortendedStatement =ShortendedStatement + ",(" + formid.ToString() + ",'" + employee.name.Replace("'","''") + "'," + QuestionGrids.IndexOf(g).ToString() + ",'" +DataEncrypt.Encrypt(g.Tag.ToString(), "ENCRYPTION_KEY") + "','" + employee.EMPID + "')";
+                                ShortendedStatement =ShortendedStatement + ",(" + formid.ToString() + ",'" + employee.name.Replace("'","''") + "'," + QuestionGrids.IndexOf(g).ToString() + ",'" +DataEncrypt.Encrypt(g.Tag.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "')";
 
                             }
                         }
@@ -204,17 +204,17 @@ namespace PerformanceAppraisal
                     string ratingValue = "";
                     if (level < 4)
                     {
-                        totalValue = DataEncrypt.Encrypt(Score.ToString(), "ENCRYPTION_KEY");
-                        percentageValue = DataEncrypt.Encrypt(Math.Round((Score / TScore * 100), 2).ToString() + "%", "ENCRYPTION_KEY");
-                        ratingValue = DataEncrypt.Encrypt(RatingTxtblk.Text.ToString(), "ENCRYPTION_KEY");
+                        totalValue = DataEncrypt.Encrypt(Score.ToString(), DataEncrypt.pass);
+                        percentageValue = DataEncrypt.Encrypt(Math.Round((Score / TScore * 100), 2).ToString() + "%", DataEncrypt.pass);
+                        ratingValue = DataEncrypt.Encrypt(RatingTxtblk.Text.ToString(), DataEncrypt.pass);
                     }
                     else
                     {
-                        totalValue = DataEncrypt.Encrypt("0", "ENCRYPTION_KEY");
-                        percentageValue = DataEncrypt.Encrypt("0%", "ENCRYPTION_KEY");
-                        ratingValue = DataEncrypt.Encrypt(RatingTxtBox.Text.Trim().ToString(), "ENCRYPTION_KEY");
+                        totalValue = DataEncrypt.Encrypt("0", DataEncrypt.pass);
+                        percentageValue = DataEncrypt.Encrypt("0%", DataEncrypt.pass);
+                        ratingValue = DataEncrypt.Encrypt(RatingTxtBox.Text.Trim().ToString(), DataEncrypt.pass);
                     }
-                    string commentsValue = DataEncrypt.Encrypt(Commenttxtbox.Text.Trim(), "ENCRYPTION_KEY");
+                    string commentsValue = DataEncrypt.Encrypt(Commenttxtbox.Text.Trim(), DataEncrypt.pass);
                     progressBar pro = new progressBar();
                     pro.Show();
 
@@ -337,7 +337,7 @@ namespace PerformanceAppraisal
                             string recommendationstring = reader[8].ToString();
                             try
                             {
-                                recommendationstring =DataEncrypt.Decrypt(reader[8].ToString(),"ENCRYPTION_KEY");
+                                recommendationstring =DataEncrypt.Decrypt(reader[8].ToString(), DataEncrypt.pass);
                             }
                             catch
                             {
@@ -371,7 +371,7 @@ namespace PerformanceAppraisal
 
                             try
                             {
-                                numand = DataEncrypt.Decrypt(reader[4].ToString(), "ENCRYPTION_KEY");
+                                numand = DataEncrypt.Decrypt(reader[4].ToString(), DataEncrypt.pass);
                             }
                             catch
                             {
@@ -399,7 +399,7 @@ namespace PerformanceAppraisal
                             string percentstring = reader[5].ToString();
                             try
                             {
-                                percentstring = DataEncrypt.Decrypt(reader[5].ToString(), "ENCRYPTION_KEY");
+                                percentstring = DataEncrypt.Decrypt(reader[5].ToString(), DataEncrypt.pass);
                             }
                             catch
                             {
@@ -430,7 +430,7 @@ namespace PerformanceAppraisal
                                 string RatingString = reader[6].ToString();
                                 try
                                 {
-                                    RatingString = DataEncrypt.Decrypt(reader[6].ToString(), "ENCRYPTION_KEY");
+                                    RatingString = DataEncrypt.Decrypt(reader[6].ToString(), DataEncrypt.pass);
                                 }
                                 catch
                                 {
@@ -466,7 +466,7 @@ namespace PerformanceAppraisal
 
                                 try
                                 {
-                                    ratingBox = DataEncrypt.Decrypt(reader[6].ToString(), "ENCRYPTION_KEY");
+                                    ratingBox = DataEncrypt.Decrypt(reader[6].ToString(), DataEncrypt.pass);
                                 }
                                 catch
                                 {
@@ -512,7 +512,7 @@ namespace PerformanceAppraisal
                             string commentstring = reader[7].ToString();
                             try
                             {
-                                commentstring = DataEncrypt.Decrypt(reader[7].ToString(), "ENCRYPTION_KEY");
+                                commentstring = DataEncrypt.Decrypt(reader[7].ToString(), DataEncrypt.pass);
                             }
                             catch
                             {
@@ -556,7 +556,7 @@ namespace PerformanceAppraisal
                     {
                         try
                         {
-                            r.SetField(3, DataEncrypt.Decrypt(r[3].ToString(), "ENCRYPTION_KEY"));
+                            r.SetField(3, DataEncrypt.Decrypt(r[3].ToString(), DataEncrypt.pass));
                         }
                         catch { }
                     }
@@ -571,7 +571,7 @@ namespace PerformanceAppraisal
                         {
                             try
                             {
-                                r.SetField(0, DataEncrypt.Decrypt(r[0].ToString(), "ENCRYPTION_KEY"));
+                                r.SetField(0, DataEncrypt.Decrypt(r[0].ToString(), DataEncrypt.pass));
                             }
                             catch { }
                         }
@@ -708,7 +708,7 @@ namespace PerformanceAppraisal
                                         string que1 = row[3].ToString();
                                         try
                                         {
-                                            que1 =DataEncrypt.Decrypt( row[3].ToString(), "ENCRYPTION_KEY");
+                                            que1 =DataEncrypt.Decrypt( row[3].ToString(), DataEncrypt.pass);
                                         }
                                         catch
                                         {
@@ -755,7 +755,7 @@ namespace PerformanceAppraisal
                                         string que1 = row[3].ToString();
                                         try
                                         {
-                                            que1 = DataEncrypt.Decrypt(row[3].ToString(), "ENCRYPTION_KEY");
+                                            que1 = DataEncrypt.Decrypt(row[3].ToString(), DataEncrypt.pass);
                                         }
                                         catch
                                         {

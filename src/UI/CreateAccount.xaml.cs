@@ -68,7 +68,7 @@ namespace PerformanceAppraisal
                             }
                         }
 
-                        command.CommandText = "Insert into accounts (Emp,username,email,Access,password) values ('" + Emptxt.Text.Trim().ToString().Replace("'", "''") + "','" + Usertxt.Text.Trim().ToString().Replace("'", "''") + "','" + Emailtxt.Text.Trim().ToString().Replace("'", "''") + "'," + ((ComboBoxItem)TypeBox.SelectedItem).Tag.ToString() + ",'" + Encryption.Encrypt("123", "ENCRYPTION_KEY_PLACEHOLDER") + "')";
+                        command.CommandText = "Insert into accounts (Emp,username,email,Access,password) values ('" + Emptxt.Text.Trim().ToString().Replace("'", "''") + "','" + Usertxt.Text.Trim().ToString().Replace("'", "''") + "','" + Emailtxt.Text.Trim().ToString().Replace("'", "''") + "'," + ((ComboBoxItem)TypeBox.SelectedItem).Tag.ToString() + ",'" + Encryption.Encrypt("123", Encryption.pass) + "')";
                         command.ExecuteNonQuery();
                         System.Windows.MessageBox.Show("Account created, Password: 123");
                         Close();

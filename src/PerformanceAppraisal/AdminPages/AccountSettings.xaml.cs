@@ -135,7 +135,7 @@ namespace PerformanceAppraisal.AdminPages
                             conn.Open();
 
                             comm.CommandText = "Update accounts set password = @password where emp = @emp";
-                            comm.Parameters.AddWithValue("@password", Encryption.Encrypt("123", "ENCRYPTION_KEY_PLACEHOLDER"));
+                            comm.Parameters.AddWithValue("@password", Encryption.Encrypt("123", Encryption.pass));
                             comm.Parameters.AddWithValue("@emp", row["Emp"].ToString());
                             comm.ExecuteNonQuery();
                             MessageBox.Show("Password resetted to 123");
@@ -193,14 +193,14 @@ namespace PerformanceAppraisal.AdminPages
                     string password = comm.ExecuteScalar().ToString();
 
 
-                    if(Encryption.Decrypt(password,"ENCRYPTION_KEY_PLACEHOLDER") == OldPassWordBox.Password.Trim())
+                    if(Encryption.Decrypt(password, Encryption.pass) == OldPassWordBox.Password.Trim())
                     {
                         if(!string.IsNullOrWhiteSpace(NewPassWordBox.Password.Trim()))
                         {
                             if(NewPassWordBox.Password.Trim() == ConfirmPassWordBox.Password.Trim())
                             {
                                 comm.CommandText = "Update accounts set password = @password where emp = @emp";
-                                comm.Parameters.AddWithValue("@password", Encryption.Encrypt(NewPassWordBox.Password.Trim().Replace("'", "''"), "ENCRYPTION_KEY_PLACEHOLDER"));
+                                comm.Parameters.AddWithValue("@password", Encryption.Encrypt(NewPassWordBox.Password.Trim(), Encryption.pass));
                                 comm.ExecuteNonQuery();
 
                                 MessageBox.Show("Password successfully changed");

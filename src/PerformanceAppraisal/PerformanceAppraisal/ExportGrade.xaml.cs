@@ -448,7 +448,7 @@ namespace PerformanceAppraisal
                         string val = dt.Rows[i][k].ToString();
                         try
                         {
-                            row6.CreateCell(k).SetCellValue(DataEncrypt.Decrypt(val, "DATA_ENCRYPT_KEY_PLACEHOLDER"));
+                            row6.CreateCell(k).SetCellValue(DataEncrypt.Decrypt(val, DataEncrypt.pass));
                         }
                         catch
                         {

@@ -148,7 +148,7 @@ namespace PerformanceAppraisal.UserControls
                     RadioButton rb = o as RadioButton;
                     if (rb.IsChecked == true)
                     {
-                        recommend = DataEncrypt.Encrypt(i.ToString(), "ENCRYPTION_PASSPHRASE_PLACEHOLDER");
+                        recommend = DataEncrypt.Encrypt(i.ToString(), DataEncrypt.pass);
                         break;
                     }
                     i++;

@@ -317,7 +317,7 @@ namespace PerformanceAppraisal.UserControls
                 {
                     if (TBList[i * 2 + j].IsEnabled)
                     {
-                        ActivityStatement += "(" + formid + ",1," + (i * 2 + j).ToString() + ",'" + DataEncrypt.Encrypt(TBList[i * 2 + j].Text.ToString().Replace("'", "''"), "ENCRYPTION_KEY_PLACEHOLDER") + "','" + employee.EMPID + "')," ;
+                        ActivityStatement += "(" + formid + ",1," + (i * 2 + j).ToString() + ",'" + DataEncrypt.Encrypt(TBList[i * 2 + j].Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "')," ;
                     }
                 }
 
@@ -329,15 +329,15 @@ namespace PerformanceAppraisal.UserControls
                 TextBox PositionRating = TBList[10];
                 if (!string.IsNullOrWhiteSpace(PositionRating.Text.Trim()))
                 {
-                    StatementColumn += "(" + formid + ",1,10,'" + DataEncrypt.Encrypt(PositionRating.Text.ToString().Replace("'", "''"), "ENCRYPTION_KEY_PLACEHOLDER") + "','" + employee.EMPID + "'),";
+                    StatementColumn += "(" + formid + ",1,10,'" + DataEncrypt.Encrypt(PositionRating.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'),";
                 }
                 else
                 {
-                    StatementColumn += "(" + formid + ",1,10,'" + DataEncrypt.Encrypt("0", "ENCRYPTION_KEY_PLACEHOLDER") + "','" + employee.EMPID + "'),";
+                    StatementColumn += "(" + formid + ",1,10,'" + DataEncrypt.Encrypt("0", DataEncrypt.pass) + "','" + employee.EMPID + "'),";
                 }
             }
 
-            StatementColumn += "(" + formid + ",1,11,'" + DataEncrypt.Encrypt(Commenttxtbox.Text.ToString().Replace("'", "''"), "ENCRYPTION_KEY_PLACEHOLDER") + "','" + employee.EMPID + "'),";
+            StatementColumn += "(" + formid + ",1,11,'" + DataEncrypt.Encrypt(Commenttxtbox.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'),";
 
             try
             {

@@ -341,11 +341,11 @@ namespace PerformanceAppraisal.UserControls
                 TextBox tblevel = tblist[0];
                 if (!string.IsNullOrWhiteSpace(tblevel.Text.Trim().ToString()))
                 {
-                    values = values + "(" + formid + "," + section.ToString() + "," + "0" + ",'" + DataEncrypt.Encrypt(tblevel.Text.ToString().Replace("'", "''"), "ENCRYPTION_KEY_PLACEHOLDER") + "','" + employee.EMPID + "'" + "),";
+                    values = values + "(" + formid + "," + section.ToString() + "," + "0" + ",'" + DataEncrypt.Encrypt(tblevel.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
                 }
                 else
                 {
-                    values = values + "(" + formid + "," + section.ToString() + "," + "0" + ",'" + DataEncrypt.Encrypt("0", "ENCRYPTION_KEY_PLACEHOLDER") + "','" + employee.EMPID + "'" + "),";
+                    values = values + "(" + formid + "," + section.ToString() + "," + "0" + ",'" + DataEncrypt.Encrypt("0", DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
                 }
                 //append open ended boxes first then this commenttxtbox
 
@@ -369,7 +369,7 @@ namespace PerformanceAppraisal.UserControls
                             for (int j = 0; j < 4; j++)
                             {
                                 var tb = MaingGrid.Children.Cast<UIElement>().First(e => Grid.GetRow(e) == i && Grid.GetColumn(e) == j) as TextBox;
-                                valuess = valuess + "(" + formid + "," + section.ToString() + "," + num.ToString() + ",'" + DataEncrypt.Encrypt(tb.Text.ToString().Replace("'", "''"), "ENCRYPTION_KEY_PLACEHOLDER") + "','" + employee.EMPID + "'" + "),";
+                                valuess = valuess + "(" + formid + "," + section.ToString() + "," + num.ToString() + ",'" + DataEncrypt.Encrypt(tb.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
                                 num++;
                             }
 
@@ -378,7 +378,7 @@ namespace PerformanceAppraisal.UserControls
                     }
                 }
             }
-            values = values + "(" + formid + "," + section.ToString() + "," + "-1" + ",'" + DataEncrypt.Encrypt(Commenttxtbox.Text.ToString().Replace("'", "''"), "ENCRYPTION_KEY_PLACEHOLDER") + "','" + employee.EMPID + "'" + "),";
+            values = values + "(" + formid + "," + section.ToString() + "," + "-1" + ",'" + DataEncrypt.Encrypt(Commenttxtbox.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
             try
             {
                 values = values.Remove(values.Length - 1, 1);
