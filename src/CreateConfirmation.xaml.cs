@@ -41,10 +41,10 @@ namespace PerformanceAppraisal
                         {
                             case 9:
                             case 10:
-                                cmd.Parameters.AddWithValue("@purposevalue", "'Promotion'");
+                                cmd.Parameters.AddWithValue("@purposevalue", "Promotion");
                                 break;
                             default:
-                                cmd.Parameters.AddWithValue("@purposevalue", "'Employment'");
+                                cmd.Parameters.AddWithValue("@purposevalue", "Employment");
                                 break;
                         }
 

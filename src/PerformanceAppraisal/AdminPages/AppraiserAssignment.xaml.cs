@@ -54,7 +54,8 @@ namespace PerformanceAppraisal.AdminPages
        e1.name AS Appraiser1,
        e2.name AS Appraiser2,
        e3.name AS Appraiser3,
-       e4.name AS Appraiser4
+       e4.name AS Appraiser4,
+       e5.name AS Appraiser5
   FROM employees e
        LEFT JOIN
        appraisersassignment a ON a.appraisee = e.emp
@@ -66,6 +67,8 @@ namespace PerformanceAppraisal.AdminPages
        employees e3 ON e3.emp = a.appraiser3
        LEFT JOIN
        employees e4 ON e4.emp = a.appraiser4
+       LEFT JOIN
+       employees e5 ON e5.emp = a.appraiser5
        LEFT JOIN
        formtypes f ON f.Type = a.Type
        LEFT JOIN

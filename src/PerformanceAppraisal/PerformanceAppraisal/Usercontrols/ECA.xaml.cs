@@ -176,7 +176,7 @@ namespace PerformanceAppraisal.UserControls
 
                 if (viewing)
                 {
-                    var Q10s = from a in DT.AsEnumerable() where a.Field<int>("question") == 10 select a;
+                    var Q10s = from a in DT.AsEnumerable() where a.Field<int>("question") == 10 && a.Field<string>("appraiseremp") == appraisers[i] select a;
                     TextBlock textbox = new TextBlock();
                     textbox.FontSize = txtfontsize;
                     foreach (var contribution in Q10s)
@@ -219,7 +219,7 @@ namespace PerformanceAppraisal.UserControls
                     }
                     else
                     {
-                        var Q10s = from a in DT.AsEnumerable() where a.Field<int>("question") == 10 && a.Field<string>("appraiseremp") != employee.EMPID select a;
+                        var Q10s = from a in DT.AsEnumerable() where a.Field<int>("question") == 10 && a.Field<string>("appraiseremp") == appraisers[i] select a;
                         TextBlock textbox = new TextBlock();
                         textbox.FontSize = txtfontsize;
                         foreach (var contribution in Q10s)

@@ -120,7 +120,7 @@ namespace PerformanceAppraisal.UserControls
                 }
                 else
                 {
-                    var row2 = DT.AsEnumerable().Where(a => a.Field<int>("question") == 0 && a.Field<string>("appraiseremp") != employee.EMPID);
+                    var row2 = DT.AsEnumerable().Where(a => a.Field<int>("question") == 0 && a.Field<string>("appraiseremp") == appraisers[i]);
                     DataTable table = new DataTable();
                     if (row2.Any())
                     {
@@ -137,7 +137,7 @@ namespace PerformanceAppraisal.UserControls
                     
                     try
                     {
-                        string A = table.Rows[i][0].ToString();
+                        string A = table.Rows[0][0].ToString();
                         tb2.Text = A;
                     }
                     catch
