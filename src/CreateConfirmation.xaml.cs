@@ -28,9 +28,13 @@ namespace PerformanceAppraisal
                 string duedate = Convert.ToDateTime(Duetxt.Text.Trim()).ToString("yy-MM-dd");
                 using (SQLiteConnection conn = new SQLiteConnection("Data Source = AppraisalDB"))
                 {
-                    using (SQLiteCommand cmd = new SQLiteCommand(forminsert, conn))
+                    using (SQLiteCommand cmd = new SQLiteCommand(SQLAttach, conn))
                     {
                         conn.Open();
+                        cmd.ExecuteNonQuery();
+                        cmd.CommandText = forminsert;
+                        //nothing is kept unless the form, its appraisers and the appraisee's name all go through
+                        SQLiteTransaction transaction = conn.BeginTransaction();
                         cmd.Parameters.AddWithValue("@emp", tbEMP.Text.Trim());
                         cmd.Parameters.AddWithValue("@type", formtype);
                         cmd.Parameters.AddWithValue("@abs", tbABS.Text.Trim());
@@ -48,8 +52,6 @@ namespace PerformanceAppraisal
                                 break;
                         }
 
-                        cmd.ExecuteNonQuery();
-                        cmd.CommandText = SQLAttach;
                         cmd.ExecuteNonQuery();
                         cmd.CommandText = "select formid from forms order by formid desc limit 1";
                         string selectformid = cmd.ExecuteScalar().ToString();
@@ -77,6 +79,7 @@ namespace PerformanceAppraisal
 
                             cmd.CommandText = "select name from employees where emp = @emp";
                             string aName = cmd.ExecuteScalar().ToString();
+                            transaction.Commit();
 
                             cmd.CommandText = "select email from accounts where emp = (@appraiser1)";
                             //SEND EMAIL CODE

@@ -43,6 +43,11 @@ namespace PerformanceAppraisal
         }
         private void CreateClick(object sender, RoutedEventArgs e)
         {
+            if (FormTypeCombo.SelectedItem == null || GroupTypeCombo.SelectedItem == null || PurposeTypeCombo.SelectedItem == null)
+            {
+                MessageBox.Show("Please choose a purpose, form type and group");
+                return;
+            }
             if(string.IsNullOrWhiteSpace(tbABS.Text.Trim()))
             {
                 tbABS.Text = " null ";

@@ -256,7 +256,7 @@ namespace PerformanceAppraisal.AdminPages
                             error += row[0].ToString() + " has Missing Final Grade\n";
                         }
                     }
-                    cmd += " end where sessionid = @sessionid";
+                    cmd += " else FinalGrade end where sessionid = @sessionid";
                     command.Parameters.AddWithValue("@sessionid", Convert.ToInt32(((ComboBoxItem)CB.SelectedItem).Tag));
                     if (error.Length > 1)
                     {

@@ -176,6 +176,8 @@ namespace PerformanceAppraisal
                         cmd.Parameters.AddWithValue("@employeeDb", employeeDbLocation);
                         cmd.ExecuteNonQuery();
                         cmd.Parameters.Clear();
+                        //the old appraiser's rows go only together with the new appraiser's insert
+                        SQLiteTransaction transaction = conn.BeginTransaction();
                         cmd.Parameters.AddWithValue("@formid", formid);
                         cmd.Parameters.AddWithValue("@oldappraiser", oldappraiser);
                         cmd.Parameters.AddWithValue("@newappraiser", newappraiser);
@@ -186,7 +188,9 @@ namespace PerformanceAppraisal
                         cmd.CommandText = selquery;
                         try { cmd.ExecuteNonQuery(); } catch (Exception) { }
                         cmd.CommandText = insquery;
-                        try { cmd.ExecuteNonQuery(); } catch { }
+                        //with no new appraiser the insert is left incomplete and fails on purpose
+                        try { cmd.ExecuteNonQuery(); } catch (Exception ex) { if (newappraiser != "") { MessageBox.Show("Appraiser " + i + " could not be changed\n" + ex.Message); return; } }
+                        transaction.Commit();
                     }
                 }
             }

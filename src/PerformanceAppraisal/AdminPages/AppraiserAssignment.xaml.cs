@@ -292,6 +292,11 @@ namespace PerformanceAppraisal.AdminPages
                 }              
                 
             }
+            if (FormComboBox.SelectedItem == null)
+            {
+                MessageBox.Show("Please choose a form");
+                return;
+            }
             String command = "insert into appraisersassignment (appraisee, type) Values (0,0) ";
             List<SQLiteParameter> parameters = new List<SQLiteParameter>();
             int row = 0;
@@ -331,6 +336,11 @@ namespace PerformanceAppraisal.AdminPages
                     MessageBox.Show("Please select group column");
                     return;
                 }
+            }
+            if (GroupComboBox.SelectedItem == null)
+            {
+                MessageBox.Show("Please choose a group");
+                return;
             }
             String command = "insert into appraisersassignment (appraisee, groupid) Values (0,0) ";
             List<SQLiteParameter> parameters = new List<SQLiteParameter>();

@@ -65,7 +65,7 @@ namespace PerformanceAppraisal.AdminPages
        LEFT JOIN
        appraiser a5 ON a5.formid = forms.FormID AND
                        a5.level = 5
-       WHERE sessionid = 1 and e.emp not null and not ((a1.status is NULL or a1.status='Submitted') and (a2.status is NULL or a2.status='Submitted') and (a3.status is NULL or a3.status='Submitted') and (a4.status is NULL or a4.status='Submitted') )  GROUP BY forms.formid ORDER BY forms.formid desc";
+       WHERE sessionid = 1 and e.emp not null and not ((a1.status is NULL or a1.status='Submitted') and (a2.status is NULL or a2.status='Submitted') and (a3.status is NULL or a3.status='Submitted') and (a4.status is NULL or a4.status='Submitted') and (a5.status is NULL or a5.status='Submitted') )  GROUP BY forms.formid ORDER BY forms.formid desc";
                         int row_count = 0;
                         using (SQLiteDataReader NewDataRead = comm.ExecuteReader())
                     {
@@ -243,7 +243,7 @@ namespace PerformanceAppraisal.AdminPages
        LEFT JOIN
        appraiser a5 ON a5.formid = forms.FormID AND
                        a5.level = 5
-       WHERE sessionid = 1 and e.emp not null and ((a1.status is NULL or a1.status='Submitted') and (a2.status is NULL or a2.status='Submitted') and (a3.status is NULL or a3.status='Submitted') and (a4.status is NULL or a4.status='Submitted') )  GROUP BY forms.formid ORDER BY forms.formid desc";
+       WHERE sessionid = 1 and e.emp not null and ((a1.status is NULL or a1.status='Submitted') and (a2.status is NULL or a2.status='Submitted') and (a3.status is NULL or a3.status='Submitted') and (a4.status is NULL or a4.status='Submitted') and (a5.status is NULL or a5.status='Submitted') )  GROUP BY forms.formid ORDER BY forms.formid desc";
                         int row_count = 0;
                         using (SQLiteDataReader NewDataRead = comm.ExecuteReader())
                     {

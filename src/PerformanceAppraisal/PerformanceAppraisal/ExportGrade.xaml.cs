@@ -39,6 +39,9 @@ namespace PerformanceAppraisal
         {
             InitializeComponent();
             this.cb = cb;
+            //the export merges the salaries in on the report's "emp" key (key names must match in case), even when no salary file was imported
+            salaryDT.Columns.Add("emp", typeof(string));
+            salaryDT.Columns.Add("Salary", typeof(string));
         }
 
         private void ImportSalariesbtn_Click(object sender, EventArgs e)
@@ -53,7 +56,7 @@ namespace PerformanceAppraisal
 
                 string path = OpenFileDialog.FileName;
                 Txtbox.Text = OpenFileDialog.FileName;
-                string importSQL = "SELECT F1 as Emp, F2 as Salary FROM [Sheet1$]";
+                string importSQL = "SELECT F1 as emp, F2 as Salary FROM [Sheet1$]";
                 using (OleDbConnection conn = new OleDbConnection(""))
                 {
                     // Establish the connection to the specified Excel file
@@ -68,7 +71,7 @@ namespace PerformanceAppraisal
                             // Fetch data from the Excel file
                             OleDbDataReader reader = query.ExecuteReader();
                             OleDbDataAdapter adapter = new OleDbDataAdapter(query.CommandText, conn.ConnectionString);
-                            salaryDT.Columns.Add("Emp", typeof(string));
+                            salaryDT.Columns.Add("emp", typeof(string));
                             salaryDT.Columns.Add("Salary", typeof(string));
                             salaryDT.AcceptChanges();
                             adapter.Fill(salaryDT);
@@ -150,101 +153,106 @@ namespace PerformanceAppraisal
 ";
 
             conn.Open();
-            SQLiteCommand cmd = new SQLiteCommand(SQLAttach, conn);
-            cmd.Parameters.AddWithValue("@dbLocation", employeeDbLocation);
-            cmd.ExecuteNonQuery();
-
-            cmd.Parameters.Clear();
-            cmd.CommandText = command;
-            cmd.Parameters.AddWithValue("@sessionid", Convert.ToInt32(cb));
-            SQLiteDataAdapter adapter;
-            DataTable dt;
-
-            adapter = new SQLiteDataAdapter(cmd);
-            dt = new DataTable();
-            // the following line is required due to SQLite specific
-            adapter.FillSchema(dt, SchemaType.Source);
-            dt.Columns[2].DataType = typeof(string);
-            adapter.Fill(dt);
-
-            SaveFileDialog sfd = new SaveFileDialog();
-            sfd.Filter = "Excel Documents (*.xlsx)|*.xlsx";
-            sfd.FileName = "Appraisal Report(" + DateTime.Now.ToString("dd-MMM-yyyy") + ").xlsx";
-
-            DataTable dtClone = dt.Clone();
-            dtClone.Clear();
-            foreach (DataRow row in dt.Rows)
-            {
-                for (int i = 0; i < row.ItemArray.Count(); i++)
-                {
-                    if (!string.IsNullOrWhiteSpace(row[i].ToString()))
-                    {
-                        dtClone.ImportRow(row);
-                        break;
-                    }
-                }
-            }
-
-            DataTable salaryDTClone = salaryDT.Clone();
-            salaryDTClone.Clear();
-            foreach (DataRow row in salaryDT.Rows)
-            {
-                for (int i = 0; i < row.ItemArray.Count(); i++)
-                {
-                    if (!string.IsNullOrWhiteSpace(row[i].ToString()))
-                    {
-                        salaryDTClone.ImportRow(row);
-                        break;
-                    }
-                }
-            }
-
-            dtClone.PrimaryKey = new DataColumn[] { dtClone.Columns["Emp"] };
-            salaryDTClone.PrimaryKey = new DataColumn[] { salaryDTClone.Columns["Emp"] };
-
             try
             {
-                dtClone.Merge(salaryDTClone);
-            }
-            catch (Exception )
-            {
-                foreach (DataRow row in dtClone.Rows)
-                {
-                    if (string.IsNullOrWhiteSpace(row[0].ToString()))
-                        row.Delete();
-                }
-            }
-            dtClone.Columns[36].SetOrdinal(8);
-            dtClone.AcceptChanges();
+                SQLiteCommand cmd = new SQLiteCommand(SQLAttach, conn);
+                cmd.Parameters.AddWithValue("@dbLocation", employeeDbLocation);
+                cmd.ExecuteNonQuery();
 
-            if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-            {
+                cmd.Parameters.Clear();
+                cmd.CommandText = command;
+                cmd.Parameters.AddWithValue("@sessionid", Convert.ToInt32(cb));
+                SQLiteDataAdapter adapter;
+                DataTable dt;
+
+                adapter = new SQLiteDataAdapter(cmd);
+                dt = new DataTable();
+                // the following line is required due to SQLite specific
+                adapter.FillSchema(dt, SchemaType.Source);
+                dt.Columns[2].DataType = typeof(string);
+                adapter.Fill(dt);
+
+                SaveFileDialog sfd = new SaveFileDialog();
+                sfd.Filter = "Excel Documents (*.xlsx)|*.xlsx";
+                sfd.FileName = "Appraisal Report(" + DateTime.Now.ToString("dd-MMM-yyyy") + ").xlsx";
+
+                DataTable dtClone = dt.Clone();
+                dtClone.Clear();
+                foreach (DataRow row in dt.Rows)
+                {
+                    for (int i = 0; i < row.ItemArray.Count(); i++)
+                    {
+                        if (!string.IsNullOrWhiteSpace(row[i].ToString()))
+                        {
+                            dtClone.ImportRow(row);
+                            break;
+                        }
+                    }
+                }
+
+                DataTable salaryDTClone = salaryDT.Clone();
+                salaryDTClone.Clear();
+                foreach (DataRow row in salaryDT.Rows)
+                {
+                    for (int i = 0; i < row.ItemArray.Count(); i++)
+                    {
+                        if (!string.IsNullOrWhiteSpace(row[i].ToString()))
+                        {
+                            salaryDTClone.ImportRow(row);
+                            break;
+                        }
+                    }
+                }
+
+                dtClone.PrimaryKey = new DataColumn[] { dtClone.Columns["Emp"] };
+                salaryDTClone.PrimaryKey = new DataColumn[] { salaryDTClone.Columns["Emp"] };
+
                 try
                 {
-                    XSSFWorkbook wb = new XSSFWorkbook();
-                    createWorksheet("Bar", sfd, dtClone, wb);
-                    createWorksheet("Mgt", sfd, dtClone, wb);
-
-                    MemoryStream ms = new MemoryStream();
-                    wb.Write(ms);
-
-                    FileStream file = new FileStream(sfd.FileName, System.IO.FileMode.Create);
-                    wb.Write(file);
-                    file.Close();
-
-
-                    wb = null;
-                    ms.Close();
-                    ms.Dispose();
-                    System.Windows.Forms.MessageBox.Show("Successfully Exported", "Attention", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    dtClone.Merge(salaryDTClone);
                 }
-                catch
+                catch (Exception )
                 {
-                    System.Windows.Forms.MessageBox.Show("Please Close the excel sheet before replacing it", "Alert", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    foreach (DataRow row in dtClone.Rows)
+                    {
+                        if (string.IsNullOrWhiteSpace(row[0].ToString()))
+                            row.Delete();
+                    }
+                }
+                dtClone.Columns[36].SetOrdinal(8);
+                dtClone.AcceptChanges();
+
+                if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                {
+                    try
+                    {
+                        XSSFWorkbook wb = new XSSFWorkbook();
+                        createWorksheet("Bar", sfd, dtClone, wb);
+                        createWorksheet("Mgt", sfd, dtClone, wb);
+
+                        MemoryStream ms = new MemoryStream();
+                        wb.Write(ms);
+
+                        FileStream file = new FileStream(sfd.FileName, System.IO.FileMode.Create);
+                        wb.Write(file);
+                        file.Close();
+
+
+                        wb = null;
+                        ms.Close();
+                        ms.Dispose();
+                        System.Windows.Forms.MessageBox.Show("Successfully Exported", "Attention", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                    catch
+                    {
+                        System.Windows.Forms.MessageBox.Show("Please Close the excel sheet before replacing it", "Alert", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    }
                 }
             }
-
-            conn.Close();
+            finally
+            {
+                conn.Close();
+            }
 
         }
 
@@ -252,7 +260,7 @@ namespace PerformanceAppraisal
         {
             try
             {
-                DataTable dt = new DataTable();
+                DataTable dt = dtClone.Clone();
                 var query = dtClone.AsEnumerable().Where(r => r.Field<string>("Category") == Cat);
                 if (query.Any())
                     dt = query.CopyToDataTable();

@@ -315,7 +315,7 @@ namespace PerformanceAppraisal.UserControls
                 string ActivityStatement = null;
                 for (int j = 0; j < 2; j++)
                 {
-                    if (TBList[i * 2 + j].IsEnabled)
+                    if (TBList[i * 2 + j].IsHitTestVisible)
                     {
                         ActivityStatement += "(" + formid + ",1," + (i * 2 + j).ToString() + ",'" + DataEncrypt.Encrypt(TBList[i * 2 + j].Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "')," ;
                     }
