@@ -13,7 +13,7 @@ using System.Windows.Documents;
 namespace PerformanceAppraisal
 {
     /// <summary>
-    /// PrintPage.xaml에 대한 상호 작용 논리
+    /// Interaction logic for PrintPage.xaml
     /// </summary>
     public partial class PrintPage : Window
     {

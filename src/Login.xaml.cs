@@ -7,7 +7,7 @@ using System.Windows;
 namespace PerformanceAppraisal
 {
     /// <summary>
-    /// Interaction logic for login.xaml
+    /// Interaction logic for Login.xaml
     /// </summary>
     public partial class MainWindow : Window
     {
