@@ -131,7 +131,7 @@ namespace PerformanceAppraisal
                         LB.Items.Add(label);
                     }
                     CheckBox A = new CheckBox();
-                    A.Content = (i.appraisee.Name).ToString();
+                    A.Content = i.appraisee.Name;
                     A.Tag = i.Tag;
                     LB.Items.Add(A);
                     if (accesslevel == 3 && i.appraisee.Category.ToLower().Equals("mgt"))
@@ -156,9 +156,6 @@ namespace PerformanceAppraisal
             if (saveFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 Stopwatch sw = Stopwatch.StartNew();
-                string Error = "";
-                double countsuccess = 0;
-                double count = 0;
                 try
                 {
                     XSSFWorkbook wb = new XSSFWorkbook();
@@ -319,23 +316,23 @@ namespace PerformanceAppraisal
             }
         }
 
-        void MergeHeaaderCellock(int row, XSSFSheet ws, XSSFWorkbook wb)
+        void MergeHeaderCells(int row, XSSFSheet ws, XSSFWorkbook wb)
         {
-            NPOI.SS.Util.CellRangeAddress Fargion = new NPOI.SS.Util.CellRangeAddress(row, row, 0, 0);
-            ws.AddMergedRegion(Fargion);
-            NPOI.SS.Util.CellRangeAddress Sargion = new NPOI.SS.Util.CellRangeAddress(row, row, 1, 3);
-            ws.AddMergedRegion(Sargion);
+            NPOI.SS.Util.CellRangeAddress FirstRegion = new NPOI.SS.Util.CellRangeAddress(row, row, 0, 0);
+            ws.AddMergedRegion(FirstRegion);
+            NPOI.SS.Util.CellRangeAddress SecondRegion = new NPOI.SS.Util.CellRangeAddress(row, row, 1, 3);
+            ws.AddMergedRegion(SecondRegion);
 
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Fargion, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Sargion, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Sargion, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Fargion, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Sargion, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Fargion, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Sargion, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, FirstRegion, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, SecondRegion, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, SecondRegion, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, FirstRegion, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, SecondRegion, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, FirstRegion, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, SecondRegion, ws, wb);
         }
 
-        string createnumber(int num)
+        string CreateOrdinal(int num)
         {
             switch (num)
             {
@@ -376,15 +373,15 @@ namespace PerformanceAppraisal
             {
                 XSSFRow hdr = (XSSFRow)ws.CreateRow(ccount);
                 hdr.CreateCell(0).SetCellValue(sessionname);
-                hdr.GetCell(0).CellStyle = (XSSFCellStyle)HODBold;
+                hdr.GetCell(0).CellStyle = HODBold;
                 hdr.GetCell(0).CellStyle.SetFont(HODfont);
-                NPOI.SS.Util.CellRangeAddress Headersare = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 9);
-                ws.AddMergedRegion(Headersare);
+                NPOI.SS.Util.CellRangeAddress HeaderRegion = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 9);
+                ws.AddMergedRegion(HeaderRegion);
 
-                NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Headersare, (ISheet)ws, (IWorkbook)wb);
-                NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Headersare, (ISheet)ws, (IWorkbook)wb);
-                NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Headersare, (ISheet)ws, (IWorkbook)wb);
-                NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Headersare, (ISheet)ws, (IWorkbook)wb);
+                NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, HeaderRegion, ws, wb);
+                NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, HeaderRegion, ws, wb);
+                NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, HeaderRegion, ws, wb);
+                NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, HeaderRegion, ws, wb);
                 ccount = 1;
             }
 
@@ -398,32 +395,32 @@ namespace PerformanceAppraisal
                     case 0:
                         row.GetCell(0).SetCellValue("Name:");
                         row.CreateCell(1).SetCellValue(VAF.AppraiseeNametxt.Text);
-                        row.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Titlefont);
-                        MergeHeaaderCellock(ccount, ws, wb);
+                        row.GetCell(0).CellStyle.SetFont(Titlefont);
+                        MergeHeaderCells(ccount, ws, wb);
                         break;
                     case 1:
                         row.GetCell(0).SetCellValue("Dept:");
                         row.CreateCell(1).SetCellValue(VAF.AppraiseeDepttxt.Text);
-                        row.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Titlefont);
-                        MergeHeaaderCellock(ccount, ws, wb);
+                        row.GetCell(0).CellStyle.SetFont(Titlefont);
+                        MergeHeaderCells(ccount, ws, wb);
                         break;
                     case 2:
                         row.GetCell(0).SetCellValue("Role:");
                         row.CreateCell(1).SetCellValue(VAF.AppraiseeRoletxt.Text);
-                        row.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Titlefont);
-                        MergeHeaaderCellock(ccount, ws, wb);
+                        row.GetCell(0).CellStyle.SetFont(Titlefont);
+                        MergeHeaderCells(ccount, ws, wb);
                         break;
                     case 3:
                         row.GetCell(0).SetCellValue("Joined:");
                         row.CreateCell(1).SetCellValue(VAF.AppraiseeJointxt.Text);
-                        row.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Titlefont);
-                        MergeHeaaderCellock(ccount, ws, wb);
+                        row.GetCell(0).CellStyle.SetFont(Titlefont);
+                        MergeHeaderCells(ccount, ws, wb);
                         break;
                     case 4:
                         row.GetCell(0).SetCellValue("LastPromoted:");
                         row.CreateCell(1).SetCellValue(VAF.LastPromoTxt.Text);
-                        row.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Titlefont);
-                        MergeHeaaderCellock(ccount, ws, wb);
+                        row.GetCell(0).CellStyle.SetFont(Titlefont);
+                        MergeHeaderCells(ccount, ws, wb);
                         break;
                     case 5:
                         try
@@ -439,15 +436,15 @@ namespace PerformanceAppraisal
                             }
 
                             row.GetCell(0).SetCellValue(Holder);
-                            row.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Titlefont);
+                            row.GetCell(0).CellStyle.SetFont(Titlefont);
                         }
                         catch { }
-                        NPOI.SS.Util.CellRangeAddress Awchts = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 3);
-                        ws.AddMergedRegion(Awchts);
-                        NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Awchts, (ISheet)ws, (IWorkbook)wb);
-                        NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Awchts, (ISheet)ws, (IWorkbook)wb);
-                        NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Awchts, (ISheet)ws, (IWorkbook)wb);
-                        NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Awchts, (ISheet)ws, (IWorkbook)wb);
+                        NPOI.SS.Util.CellRangeAddress AttendanceRegion = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 3);
+                        ws.AddMergedRegion(AttendanceRegion);
+                        NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, AttendanceRegion, ws, wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, AttendanceRegion, ws, wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, AttendanceRegion, ws, wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, AttendanceRegion, ws, wb);
                         break;
                 }
             }
@@ -456,8 +453,8 @@ namespace PerformanceAppraisal
             for (int i = 1; i < 7; i++)
             {
                 XSSFRow Appraiser = (XSSFRow)ws.GetRow(i);
-                NPOI.SS.Util.CellRangeAddress hfd = new NPOI.SS.Util.CellRangeAddress(i - 1, i - 1, 4, 9);
-                NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, hfd, (ISheet)ws, (IWorkbook)wb);
+                NPOI.SS.Util.CellRangeAddress AppraiserRegion = new NPOI.SS.Util.CellRangeAddress(i - 1, i - 1, 4, 9);
+                NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, AppraiserRegion, ws, wb);
                 if (broken) { break; }
                 for (int j = 0; j < 4; j++)
                 {
@@ -471,22 +468,22 @@ namespace PerformanceAppraisal
                                 Appraiser.CreateCell(4).SetCellValue(txt.Text);
                                 if (i == 0)
                                 {
-                                    Appraiser.GetCell(4).CellStyle = (XSSFCellStyle)appraisertitleGridStyle;
-                                    Appraiser.GetCell(4).CellStyle.SetFont((NPOI.SS.UserModel.IFont)AppraiserBoldfont);
+                                    Appraiser.GetCell(4).CellStyle = appraisertitleGridStyle;
+                                    Appraiser.GetCell(4).CellStyle.SetFont(AppraiserBoldfont);
                                     NPOI.SS.Util.CellRangeAddress Title = new NPOI.SS.Util.CellRangeAddress(i, i, 4, 6);
                                     ws.AddMergedRegion(Title);
-                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Title, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Title, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Title, (ISheet)ws, (IWorkbook)wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Title, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Title, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Title, ws, wb);
 
                                 }
                                 else
                                 {
-                                    Appraiser.GetCell(4).CellStyle = (XSSFCellStyle)appraiserGridStyle;
+                                    Appraiser.GetCell(4).CellStyle = appraiserGridStyle;
                                     NPOI.SS.Util.CellRangeAddress Appr = new NPOI.SS.Util.CellRangeAddress(i, i, 4, 6);
                                     ws.AddMergedRegion(Appr);
-                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Appr, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Appr, (ISheet)ws, (IWorkbook)wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Appr, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Appr, ws, wb);
                                 }
                             }
                             else
@@ -494,20 +491,20 @@ namespace PerformanceAppraisal
                                 Appraiser.CreateCell(6 + j).SetCellValue(txt.Text);
                                 if (i == 0)
                                 {
-                                    Appraiser.GetCell(6 + j).CellStyle = (XSSFCellStyle)appraisertitleGridStyle;
-                                    Appraiser.GetCell((6 + j)).CellStyle.SetFont((NPOI.SS.UserModel.IFont)AppraiserBoldfont);
+                                    Appraiser.GetCell(6 + j).CellStyle = appraisertitleGridStyle;
+                                    Appraiser.GetCell((6 + j)).CellStyle.SetFont(AppraiserBoldfont);
                                     NPOI.SS.Util.CellRangeAddress Title = new NPOI.SS.Util.CellRangeAddress(i, i, 7, 9);
-                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Title, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Title, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Title, (ISheet)ws, (IWorkbook)wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Title, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Title, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Title, ws, wb);
                                 }
                                 else
                                 {
-                                    Appraiser.GetCell((6 + j)).CellStyle = (XSSFCellStyle)appraiserGridStyle;
+                                    Appraiser.GetCell((6 + j)).CellStyle = appraiserGridStyle;
                                     NPOI.SS.Util.CellRangeAddress Appr = new NPOI.SS.Util.CellRangeAddress(i, i, 7, 9);
-                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Appr, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Appr, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Appr, (ISheet)ws, (IWorkbook)wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Appr, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Appr, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Appr, ws, wb);
                                     if (j == 1)
                                     {
                                         int numb = 0;
@@ -530,14 +527,14 @@ namespace PerformanceAppraisal
                 }
             }
             NPOI.SS.Util.CellRangeAddress bottomRow = new NPOI.SS.Util.CellRangeAddress(ccount - 1, ccount - 1, 4, 9);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.None, bottomRow, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, bottomRow, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, bottomRow, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.None, bottomRow, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, bottomRow, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, bottomRow, ws, wb);
 
             NPOI.SS.Util.CellRangeAddress bottomAut = new NPOI.SS.Util.CellRangeAddress(0, 0, 4, 6);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, bottomAut, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, bottomAut, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, bottomAut, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, bottomAut, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, bottomAut, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, bottomAut, ws, wb);
             ccount++;
 
             foreach (var items in list)
@@ -556,40 +553,40 @@ namespace PerformanceAppraisal
                             {
                                 XSSFRow OptionsHeader = (XSSFRow)ws.GetRow(ccount);
                                 OptionsHeader.CreateCell(0).SetCellValue(txt.Text);
-                                OptionsHeader.GetCell(0).CellStyle = (XSSFCellStyle)OptionCell;
+                                OptionsHeader.GetCell(0).CellStyle = OptionCell;
                                 NPOI.SS.Util.CellRangeAddress Range = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 1, 0, 7);
                                 ws.AddMergedRegion(Range);
-                                NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Range, (ISheet)ws, (IWorkbook)wb);
-                                NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Range, (ISheet)ws, (IWorkbook)wb);
-                                NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                                NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Range, (ISheet)ws, (IWorkbook)wb);
+                                NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Range, ws, wb);
+                                NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Range, ws, wb);
+                                NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, ws, wb);
+                                NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Range, ws, wb);
                                 ccount += 2;
                             }
                             catch
                             {
                                 XSSFRow RatingHeader = (XSSFRow)ws.CreateRow(ccount);
                                 RatingHeader.CreateCell(0).SetCellValue(txt.Text);
-                                RatingHeader.GetCell(0).CellStyle = (XSSFCellStyle)TitleBold;
+                                RatingHeader.GetCell(0).CellStyle = TitleBold;
                                 RatingHeader.GetCell(0).CellStyle.WrapText = true;
-                                RatingHeader.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)OpenEndedQHeaderFont);
+                                RatingHeader.GetCell(0).CellStyle.SetFont(OpenEndedQHeaderFont);
                                 NPOI.SS.Util.CellRangeAddress Range = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 1, 0, 7);
                                 ws.AddMergedRegion(Range);
-                                NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                                NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                                NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                                NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
+                                NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Range, ws, wb);
+                                NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Range, ws, wb);
+                                NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, ws, wb);
+                                NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Range, ws, wb);
 
                                 for (int i = 0; i < maxnumberCount; i++)
                                 {
-                                    RatingHeader.CreateCell(8 + i).SetCellValue(createnumber(i + 1));
-                                    RatingHeader.GetCell(8 + i).CellStyle = (XSSFCellStyle)Numberstyle;
-                                    RatingHeader.GetCell(8 + i).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Numberingfont);
-                                    NPOI.SS.Util.CellRangeAddress Easy = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 1, 8 + i, 8 + i);
-                                    ws.AddMergedRegion(Easy);
-                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Easy, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Easy, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Easy, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Easy, (ISheet)ws, (IWorkbook)wb);
+                                    RatingHeader.CreateCell(8 + i).SetCellValue(CreateOrdinal(i + 1));
+                                    RatingHeader.GetCell(8 + i).CellStyle = Numberstyle;
+                                    RatingHeader.GetCell(8 + i).CellStyle.SetFont(Numberingfont);
+                                    NPOI.SS.Util.CellRangeAddress NumberRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 1, 8 + i, 8 + i);
+                                    ws.AddMergedRegion(NumberRange);
+                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, NumberRange, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, NumberRange, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, NumberRange, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, NumberRange, ws, wb);
 
                                 }
                                 ccount += 2;
@@ -602,39 +599,39 @@ namespace PerformanceAppraisal
                             {
                                 currentMain = ccount;
                                 int cells = 0;
-                                Grid gride = child as Grid;
-                                foreach (var lol in gride.Children)
+                                Grid optionGrid = child as Grid;
+                                foreach (var element in optionGrid.Children)
                                 {
-                                    if (lol is TextBlock)
+                                    if (element is TextBlock)
                                     {
-                                        TextBlock txt = lol as TextBlock;
+                                        TextBlock txt = element as TextBlock;
                                         switch (cells)
                                         {
                                             case 0:
                                                 XSSFRow Questions = (XSSFRow)ws.CreateRow(ccount);
                                                 Questions.CreateCell(cell).SetCellValue(txt.Text);
-                                                Questions.GetCell(cell).CellStyle = (XSSFCellStyle)MiddleBold;
+                                                Questions.GetCell(cell).CellStyle = MiddleBold;
                                                 break;
                                             case 1:
-                                                XSSFRow Questionss = (XSSFRow)ws.CreateRow(ccount + 1);
-                                                Questionss.CreateCell(cell).SetCellValue(txt.Text);
-                                                Questionss.GetCell(cell).CellStyle = (XSSFCellStyle)MiddleBold;
+                                                XSSFRow QuestionsBelow = (XSSFRow)ws.CreateRow(ccount + 1);
+                                                QuestionsBelow.CreateCell(cell).SetCellValue(txt.Text);
+                                                QuestionsBelow.GetCell(cell).CellStyle = MiddleBold;
                                                 break;
                                         }
                                         cells++;
                                     }
-                                    else if (lol is System.Windows.Shapes.Rectangle)
+                                    else if (element is System.Windows.Shapes.Rectangle)
                                     {
-                                        System.Windows.Shapes.Rectangle rect = lol as System.Windows.Shapes.Rectangle;
+                                        System.Windows.Shapes.Rectangle rect = element as System.Windows.Shapes.Rectangle;
                                         switch (cells - 1)
                                         {
                                             case 0:
                                                 XSSFRow Left = (XSSFRow)ws.GetRow(ccount);
-                                                Left.GetCell(cell).CellStyle = (XSSFCellStyle)HighlightCell;
+                                                Left.GetCell(cell).CellStyle = HighlightCell;
                                                 break;
                                             case 1:
                                                 XSSFRow Right = (XSSFRow)ws.GetRow(ccount + 1);
-                                                Right.GetCell(cell).CellStyle = (XSSFCellStyle)HighlightCell;
+                                                Right.GetCell(cell).CellStyle = HighlightCell;
                                                 break;
                                         }
                                     }
@@ -645,41 +642,41 @@ namespace PerformanceAppraisal
                             {
                                 cell++;
                                 int cells = 0;
-                                Grid gride = child as Grid;
-                                foreach (var lol in gride.Children)
+                                Grid optionGrid = child as Grid;
+                                foreach (var element in optionGrid.Children)
                                 {
-                                    if (lol is TextBlock)
+                                    if (element is TextBlock)
                                     {
-                                        TextBlock txt = lol as TextBlock;
+                                        TextBlock txt = element as TextBlock;
                                         switch (cells)
                                         {
                                             case 0:
                                                 XSSFRow Questions = (XSSFRow)ws.GetRow(ccount);
                                                 Questions.CreateCell(cell).SetCellValue(txt.Text);
-                                                Questions.GetCell(cell).CellStyle = (XSSFCellStyle)MiddleBold;
+                                                Questions.GetCell(cell).CellStyle = MiddleBold;
                                                 break;
                                             case 1:
-                                                XSSFRow Questionss = (XSSFRow)ws.GetRow(ccount + 1);
-                                                Questionss.CreateCell(cell).SetCellValue(txt.Text);
-                                                Questionss.GetCell(cell).CellStyle = (XSSFCellStyle)MiddleBold;
+                                                XSSFRow QuestionsBelow = (XSSFRow)ws.GetRow(ccount + 1);
+                                                QuestionsBelow.CreateCell(cell).SetCellValue(txt.Text);
+                                                QuestionsBelow.GetCell(cell).CellStyle = MiddleBold;
                                                 break;
                                         }
                                         cells++;
                                     }
-                                    else if (lol is System.Windows.Shapes.Rectangle)
+                                    else if (element is System.Windows.Shapes.Rectangle)
                                     {
-                                        System.Windows.Shapes.Rectangle rect = lol as System.Windows.Shapes.Rectangle;
+                                        System.Windows.Shapes.Rectangle rect = element as System.Windows.Shapes.Rectangle;
                                         switch (cells - 1)
                                         {
                                             case 0:
                                                 XSSFRow Left = (XSSFRow)ws.GetRow(ccount);
-                                                Left.GetCell(cell).CellStyle = (XSSFCellStyle)HighlightCell;
+                                                Left.GetCell(cell).CellStyle = HighlightCell;
 
 
                                                 break;
                                             case 1:
                                                 XSSFRow Right = (XSSFRow)ws.GetRow(ccount + 1);
-                                                Right.GetCell(cell).CellStyle = (XSSFCellStyle)HighlightCell;
+                                                Right.GetCell(cell).CellStyle = HighlightCell;
                                                 break;
                                         }
                                     }
@@ -695,27 +692,27 @@ namespace PerformanceAppraisal
                     ECA Eca = items as ECA;
                     XSSFRow Header = (XSSFRow)ws.CreateRow(ccount);
                     Header.CreateCell(0).SetCellValue("Extra Curriculum Activities");
-                    Header.GetCell(0).CellStyle = (XSSFCellStyle)OpenEndedQHeader;
-                    Header.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)OpenEndedQHeaderFont);
+                    Header.GetCell(0).CellStyle = OpenEndedQHeader;
+                    Header.GetCell(0).CellStyle.SetFont(OpenEndedQHeaderFont);
                     NPOI.SS.Util.CellRangeAddress rang = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 9);
                     ws.AddMergedRegion(rang);
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, rang, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, rang, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, rang, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, rang, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, rang, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, rang, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, rang, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, rang, ws, wb);
                     ccount++;
-                    XSSFRow NumberOfpeople = (XSSFRow)ws.CreateRow(ccount);
-                    NumberOfpeople.CreateCell(0).SetCellValue("1)Committee Member (TPM,QCC,ISO.TS,MRC,First-Aid,Fire Fighting, Safety, 5S,etc.): 1 Point per commitee\n" +
+                    XSSFRow Rules = (XSSFRow)ws.CreateRow(ccount);
+                    Rules.CreateCell(0).SetCellValue("1)Committee Member (TPM,QCC,ISO.TS,MRC,First-Aid,Fire Fighting, Safety, 5S,etc.): 1 Point per commitee\n" +
                         "2)Participate in MRC, Safety Activities or QCC Convention, etc.: 1 point per activity\n" +
                         "3)Deputy/Chairman of Committee: 2.0 points per commitee(NON-BAR ONLY)\n" +
                         "4)Organize or assist in organizing company wide activities(QCC or any campaign):2.0 points per activity");
-                    NPOI.SS.Util.CellRangeAddress NumberOfPeopleRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 4, 0, 9);
-                    ws.AddMergedRegion(NumberOfPeopleRange);
-                    NumberOfpeople.GetCell(0).CellStyle = (XSSFCellStyle)DataCell;
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, NumberOfPeopleRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, NumberOfPeopleRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, NumberOfPeopleRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, NumberOfPeopleRange, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.CellRangeAddress RulesRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 4, 0, 9);
+                    ws.AddMergedRegion(RulesRange);
+                    Rules.GetCell(0).CellStyle = DataCell;
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, RulesRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, RulesRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, RulesRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, RulesRange, ws, wb);
                     ccount += 5;
 
                     XSSFRow NoOfActivity = (XSSFRow)ws.CreateRow(ccount);
@@ -734,7 +731,7 @@ namespace PerformanceAppraisal
                                     TextBlock txt = ch as TextBlock;
                                     if (i == 0)
                                     {
-                                        check += createnumber(Convert.ToInt32(txt.Text)) + ": ";
+                                        check += CreateOrdinal(Convert.ToInt32(txt.Text)) + ": ";
                                     }
                                     else
                                     {
@@ -757,17 +754,17 @@ namespace PerformanceAppraisal
                     NPOI.SS.Util.CellRangeAddress PositionRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 5, 9);
                     ws.AddMergedRegion(ActivityRange);
                     ws.AddMergedRegion(PositionRange);
-                    ACTIVITIES.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
-                    ACTIVITIES.GetCell(5).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, ActivityRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, ActivityRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, ActivityRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, ActivityRange, (ISheet)ws, (IWorkbook)wb);
+                    ACTIVITIES.GetCell(0).CellStyle.SetFont(Boldfont);
+                    ACTIVITIES.GetCell(5).CellStyle.SetFont(Boldfont);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, ActivityRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, ActivityRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, ActivityRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, ActivityRange, ws, wb);
 
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, PositionRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, PositionRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, PositionRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, PositionRange, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, PositionRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, PositionRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, PositionRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, PositionRange, ws, wb);
                     ccount++;
                     for (int i = 1; i < 6; i++)
                     {
@@ -803,15 +800,15 @@ namespace PerformanceAppraisal
                         NPOI.SS.Util.CellRangeAddress PositionCell = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 1, 5, 9);
                         ws.AddMergedRegion(ActivityCell);
                         ws.AddMergedRegion(PositionCell);
-                        NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, ActivityCell, (ISheet)ws, (IWorkbook)wb);
-                        NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, ActivityCell, (ISheet)ws, (IWorkbook)wb);
-                        NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, ActivityCell, (ISheet)ws, (IWorkbook)wb);
-                        NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, ActivityCell, (ISheet)ws, (IWorkbook)wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, ActivityCell, ws, wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, ActivityCell, ws, wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, ActivityCell, ws, wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, ActivityCell, ws, wb);
 
-                        NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, PositionCell, (ISheet)ws, (IWorkbook)wb);
-                        NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, PositionCell, (ISheet)ws, (IWorkbook)wb);
-                        NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, PositionCell, (ISheet)ws, (IWorkbook)wb);
-                        NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, PositionCell, (ISheet)ws, (IWorkbook)wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, PositionCell, ws, wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, PositionCell, ws, wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, PositionCell, ws, wb);
+                        NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, PositionCell, ws, wb);
                         ccount += 2;
                     }
 
@@ -819,13 +816,13 @@ namespace PerformanceAppraisal
                     MostRecentHeader.CreateCell(0).SetCellValue("Comments");
                     NPOI.SS.Util.CellRangeAddress HeaderRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 9);
                     ws.AddMergedRegion(HeaderRange);
-                    MostRecentHeader.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
+                    MostRecentHeader.GetCell(0).CellStyle.SetFont(Boldfont);
 
 
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, HeaderRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, HeaderRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, HeaderRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, HeaderRange, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, HeaderRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, HeaderRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, HeaderRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, HeaderRange, ws, wb);
                     ccount++;
                     foreach (var child in Eca.CommentstackPanel.Children)
                     {
@@ -840,26 +837,26 @@ namespace PerformanceAppraisal
                             string Comment = Remark.Text;
                             Content.CreateCell(0).SetCellValue(NameandDate);
                             Content.CreateCell(3).SetCellValue(Comment);
-                            Content.GetCell(0).CellStyle = (XSSFCellStyle)AuthorCell;
-                            Content.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
-                            Content.GetCell(3).CellStyle = (XSSFCellStyle)DataCell;
+                            Content.GetCell(0).CellStyle = AuthorCell;
+                            Content.GetCell(0).CellStyle.SetFont(Boldfont);
+                            Content.GetCell(3).CellStyle = DataCell;
                             for (int j = 4; j < 10; j++)
                             {
-                                Content.CreateCell(j).CellStyle = (XSSFCellStyle)DataCell;
+                                Content.CreateCell(j).CellStyle = DataCell;
                             }
 
-                            NPOI.SS.Util.CellRangeAddress Firstat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
-                            NPOI.SS.Util.CellRangeAddress Secondat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
-                            ws.AddMergedRegion(Firstat);
-                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
+                            NPOI.SS.Util.CellRangeAddress NameRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
+                            NPOI.SS.Util.CellRangeAddress CommentRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
+                            ws.AddMergedRegion(NameRange);
+                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, NameRange, ws, wb);
 
-                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, CommentRange, ws, wb);
                             ccount++;
                         }
                     }
@@ -871,14 +868,14 @@ namespace PerformanceAppraisal
                     Comment comment = items as Comment;
                     XSSFRow Numbers = (XSSFRow)ws.CreateRow(ccount);
                     Numbers.CreateCell(0).SetCellValue(comment.TitleTxt.Text);
-                    Numbers.GetCell(0).CellStyle = (XSSFCellStyle)OpenEndedQHeader;
-                    Numbers.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)OpenEndedQHeaderFont);
+                    Numbers.GetCell(0).CellStyle = OpenEndedQHeader;
+                    Numbers.GetCell(0).CellStyle.SetFont(OpenEndedQHeaderFont);
                     NPOI.SS.Util.CellRangeAddress Range = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 9);
                     ws.AddMergedRegion(Range);
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Range, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Range, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Range, ws, wb);
                     ccount++;
                     foreach (var child in comment.stackPanel.Children)
                     {
@@ -886,31 +883,31 @@ namespace PerformanceAppraisal
                         {
                             XSSFRow Content = (XSSFRow)ws.CreateRow(ccount);
                             TextBlock chi = child as TextBlock;
-                            Run ExpandPropertyContract = chi.Inlines.FirstInline as Run;
-                            Run ExpandPropertyData = chi.Inlines.LastInline as Run;
-                            string NameandDate = ExpandPropertyContract.Text.Split(':')[0];
+                            Run Person = chi.Inlines.FirstInline as Run;
+                            Run Remark = chi.Inlines.LastInline as Run;
+                            string NameandDate = Person.Text.Split(':')[0];
                             Content.CreateCell(0).SetCellValue(NameandDate);
-                            Content.CreateCell(3).SetCellValue(ExpandPropertyData.Text.Trim());
+                            Content.CreateCell(3).SetCellValue(Remark.Text.Trim());
 
-                            Content.GetCell(0).CellStyle = (XSSFCellStyle)AuthorCell;
-                            Content.GetCell(3).CellStyle = (XSSFCellStyle)DataCell;
-                            Content.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
+                            Content.GetCell(0).CellStyle = AuthorCell;
+                            Content.GetCell(3).CellStyle = DataCell;
+                            Content.GetCell(0).CellStyle.SetFont(Boldfont);
                             for (int j = 4; j < 10; j++)
                             {
-                                Content.CreateCell(j).CellStyle = (XSSFCellStyle)DataCell;
+                                Content.CreateCell(j).CellStyle = DataCell;
                             }
-                            NPOI.SS.Util.CellRangeAddress Firstat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
-                            NPOI.SS.Util.CellRangeAddress Secondat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
-                            ws.AddMergedRegion(Firstat);
-                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
+                            NPOI.SS.Util.CellRangeAddress NameRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
+                            NPOI.SS.Util.CellRangeAddress CommentRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
+                            ws.AddMergedRegion(NameRange);
+                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, NameRange, ws, wb);
 
-                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, CommentRange, ws, wb);
                             ccount++;
                         }
                     }
@@ -922,14 +919,14 @@ namespace PerformanceAppraisal
                     Recommendation comment = items as Recommendation;
                     XSSFRow Numbers = (XSSFRow)ws.CreateRow(ccount);
                     Numbers.CreateCell(0).SetCellValue("Recommendation");
-                    Numbers.GetCell(0).CellStyle = (XSSFCellStyle)OpenEndedQHeader;
-                    Numbers.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)OpenEndedQHeaderFont);
+                    Numbers.GetCell(0).CellStyle = OpenEndedQHeader;
+                    Numbers.GetCell(0).CellStyle.SetFont(OpenEndedQHeaderFont);
                     NPOI.SS.Util.CellRangeAddress Range = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 9);
                     ws.AddMergedRegion(Range);
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Range, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Range, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Range, ws, wb);
                     ccount++;
                     foreach (var child in comment.Recommendations.Children)
                     {
@@ -937,31 +934,31 @@ namespace PerformanceAppraisal
                         {
                             XSSFRow Content = (XSSFRow)ws.CreateRow(ccount);
                             TextBlock chi = child as TextBlock;
-                            Run ExpandPropertyContract = chi.Inlines.FirstInline as Run;
-                            Run ExpandPropertyData = chi.Inlines.LastInline as Run;
-                            string NameandDate = ExpandPropertyContract.Text.Split(':')[0];
+                            Run Person = chi.Inlines.FirstInline as Run;
+                            Run Remark = chi.Inlines.LastInline as Run;
+                            string NameandDate = Person.Text.Split(':')[0];
                             Content.CreateCell(0).SetCellValue(NameandDate);
-                            Content.CreateCell(3).SetCellValue(ExpandPropertyData.Text.Trim());
+                            Content.CreateCell(3).SetCellValue(Remark.Text.Trim());
 
-                            Content.GetCell(0).CellStyle = (XSSFCellStyle)AuthorCell;
-                            Content.GetCell(3).CellStyle = (XSSFCellStyle)DataCell;
-                            Content.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
+                            Content.GetCell(0).CellStyle = AuthorCell;
+                            Content.GetCell(3).CellStyle = DataCell;
+                            Content.GetCell(0).CellStyle.SetFont(Boldfont);
                             for (int j = 4; j < 10; j++)
                             {
-                                Content.CreateCell(j).CellStyle = (XSSFCellStyle)DataCell;
+                                Content.CreateCell(j).CellStyle = DataCell;
                             }
-                            NPOI.SS.Util.CellRangeAddress Firstat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
-                            NPOI.SS.Util.CellRangeAddress Secondat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
-                            ws.AddMergedRegion(Firstat);
-                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
+                            NPOI.SS.Util.CellRangeAddress NameRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
+                            NPOI.SS.Util.CellRangeAddress CommentRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
+                            ws.AddMergedRegion(NameRange);
+                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, NameRange, ws, wb);
 
-                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, CommentRange, ws, wb);
                             ccount++;
                         }
                     }
@@ -973,24 +970,24 @@ namespace PerformanceAppraisal
                     KAOR Kaor = items as KAOR;
                     XSSFRow Header = (XSSFRow)ws.CreateRow(ccount);
                     Header.CreateCell(0).SetCellValue("Key Areas Of Responsibility");
-                    Header.GetCell(0).CellStyle = (XSSFCellStyle)OpenEndedQHeader;
-                    Header.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)OpenEndedQHeaderFont);
+                    Header.GetCell(0).CellStyle = OpenEndedQHeader;
+                    Header.GetCell(0).CellStyle.SetFont(OpenEndedQHeaderFont);
                     NPOI.SS.Util.CellRangeAddress Range = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 9);
                     ws.AddMergedRegion(Range);
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Range, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Range, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Range, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Range, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Range, ws, wb);
                     ccount++;
                     XSSFRow Judgement = (XSSFRow)ws.CreateRow(ccount);
                     Judgement.CreateCell(0).SetCellValue("Judgement:\nExcellent : 45-50 | Good: 40-44 | Average: 35-39 | Satisfactory: 30-34 | Poor: <30");
                     NPOI.SS.Util.CellRangeAddress JudgementRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 1, 0, 9);
                     ws.AddMergedRegion(JudgementRange);
-                    Judgement.GetCell(0).CellStyle = (XSSFCellStyle)DataCell;
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, JudgementRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, JudgementRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, JudgementRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, JudgementRange, (ISheet)ws, (IWorkbook)wb);
+                    Judgement.GetCell(0).CellStyle = DataCell;
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, JudgementRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, JudgementRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, JudgementRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, JudgementRange, ws, wb);
                     ccount += 2;
 
                     XSSFRow NoOfActivity = (XSSFRow)ws.CreateRow(ccount);
@@ -1009,7 +1006,7 @@ namespace PerformanceAppraisal
                                     TextBlock txt = ch as TextBlock;
                                     if (i == 0)
                                     {
-                                        check += createnumber(Convert.ToInt32(txt.Text)) + ": ";
+                                        check += CreateOrdinal(Convert.ToInt32(txt.Text)) + ": ";
                                     }
                                     else
                                     {
@@ -1038,31 +1035,31 @@ namespace PerformanceAppraisal
                     ws.AddMergedRegion(QuantityRange);
                     ws.AddMergedRegion(AchievedRange);
                     ws.AddMergedRegion(Improvements);
-                    ACTIVITIES.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
-                    ACTIVITIES.GetCell(3).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
-                    ACTIVITIES.GetCell(5).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
-                    ACTIVITIES.GetCell(7).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, ActivityRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, ActivityRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, ActivityRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, ActivityRange, (ISheet)ws, (IWorkbook)wb);
+                    ACTIVITIES.GetCell(0).CellStyle.SetFont(Boldfont);
+                    ACTIVITIES.GetCell(3).CellStyle.SetFont(Boldfont);
+                    ACTIVITIES.GetCell(5).CellStyle.SetFont(Boldfont);
+                    ACTIVITIES.GetCell(7).CellStyle.SetFont(Boldfont);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, ActivityRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, ActivityRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, ActivityRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, ActivityRange, ws, wb);
 
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, QuantityRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, QuantityRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, QuantityRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, QuantityRange, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, QuantityRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, QuantityRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, QuantityRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, QuantityRange, ws, wb);
 
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, AchievedRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, AchievedRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, AchievedRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, AchievedRange, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, AchievedRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, AchievedRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, AchievedRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, AchievedRange, ws, wb);
 
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Improvements, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Improvements, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Improvements, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Improvements, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Improvements, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Improvements, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Improvements, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Improvements, ws, wb);
                     ccount++;
-                    for (int i = 0; i < Kaor.MaingGrid.RowDefinitions.Count; i++)
+                    for (int i = 0; i < Kaor.MainGrid.RowDefinitions.Count; i++)
                     {
                         XSSFRow ActivityRow = (XSSFRow)ws.CreateRow(ccount);
                         for (int j = 0; j < 4; j++)
@@ -1071,7 +1068,7 @@ namespace PerformanceAppraisal
                             string Text = "";
                             try
                             {
-                                txts = Kaor.MaingGrid.Children.Cast<UIElement>().First(
+                                txts = Kaor.MainGrid.Children.Cast<UIElement>().First(
                                     e => Grid.GetRow(e) == i && Grid.GetColumn(e) == j) as TextBox;
                             }
                             catch (Exception ex)
@@ -1091,48 +1088,48 @@ namespace PerformanceAppraisal
                             {
                                 case 0:
                                     ActivityRow.CreateCell(0).SetCellValue(Text);
-                                    ActivityRow.GetCell(0).CellStyle = (XSSFCellStyle)DataCell;
+                                    ActivityRow.GetCell(0).CellStyle = DataCell;
                                     for (int t = 1; t < 3; t++)
-                                        ActivityRow.CreateCell(t).CellStyle = (XSSFCellStyle)DataCell;
+                                        ActivityRow.CreateCell(t).CellStyle = DataCell;
                                     NPOI.SS.Util.CellRangeAddress ActivityCell = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
-                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, ActivityCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, ActivityCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, ActivityCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, ActivityCell, (ISheet)ws, (IWorkbook)wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, ActivityCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, ActivityCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, ActivityCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, ActivityCell, ws, wb);
                                     break;
                                 case 1:
                                     ActivityRow.CreateCell(3).SetCellValue(Text);
-                                    ActivityRow.GetCell(3).CellStyle = (XSSFCellStyle)DataCell;
+                                    ActivityRow.GetCell(3).CellStyle = DataCell;
                                     for (int t = 4; t < 5; t++)
-                                        ActivityRow.CreateCell(t).CellStyle = (XSSFCellStyle)DataCell;
+                                        ActivityRow.CreateCell(t).CellStyle = DataCell;
                                     NPOI.SS.Util.CellRangeAddress QuanCell = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 4);
-                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, QuanCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, QuanCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, QuanCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, QuanCell, (ISheet)ws, (IWorkbook)wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, QuanCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, QuanCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, QuanCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, QuanCell, ws, wb);
                                     break;
                                 case 2:
                                     ActivityRow.CreateCell(5).SetCellValue(Text);
-                                    ActivityRow.GetCell(5).CellStyle = (XSSFCellStyle)DataCell;
+                                    ActivityRow.GetCell(5).CellStyle = DataCell;
 
                                     for (int t = 6; t < 7; t++)
-                                        ActivityRow.CreateCell(t).CellStyle = (XSSFCellStyle)DataCell;
+                                        ActivityRow.CreateCell(t).CellStyle = DataCell;
                                     NPOI.SS.Util.CellRangeAddress AchievedCell = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 5, 6);
-                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, AchievedCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, AchievedCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, AchievedCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, AchievedCell, (ISheet)ws, (IWorkbook)wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, AchievedCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, AchievedCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, AchievedCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, AchievedCell, ws, wb);
                                     break;
                                 case 3:
                                     ActivityRow.CreateCell(7).SetCellValue(Text);
-                                    ActivityRow.GetCell(7).CellStyle = (XSSFCellStyle)DataCell;
+                                    ActivityRow.GetCell(7).CellStyle = DataCell;
                                     for (int t = 8; t < 10; t++)
-                                        ActivityRow.CreateCell(t).CellStyle = (XSSFCellStyle)DataCell;
+                                        ActivityRow.CreateCell(t).CellStyle = DataCell;
                                     NPOI.SS.Util.CellRangeAddress AreaCell = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 7, 9);
-                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, AreaCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, AreaCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, AreaCell, (ISheet)ws, (IWorkbook)wb);
-                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, AreaCell, (ISheet)ws, (IWorkbook)wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, AreaCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, AreaCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, AreaCell, ws, wb);
+                                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, AreaCell, ws, wb);
                                     break;
                             }
                         }
@@ -1142,13 +1139,13 @@ namespace PerformanceAppraisal
                     MostRecentHeader.CreateCell(0).SetCellValue("Comments");
                     NPOI.SS.Util.CellRangeAddress HeaderRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 9);
                     ws.AddMergedRegion(HeaderRange);
-                    MostRecentHeader.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
+                    MostRecentHeader.GetCell(0).CellStyle.SetFont(Boldfont);
 
 
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, HeaderRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, HeaderRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, HeaderRange, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, HeaderRange, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, HeaderRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, HeaderRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, HeaderRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, HeaderRange, ws, wb);
                     ccount++;
                     foreach (var child in Kaor.CommentstackPanel.Children)
                     {
@@ -1156,31 +1153,31 @@ namespace PerformanceAppraisal
                         {
                             XSSFRow Content = (XSSFRow)ws.CreateRow(ccount);
                             TextBlock chi = child as TextBlock;
-                            Run ExpandPropertyContract = chi.Inlines.FirstInline as Run;
-                            Run ExpandPropertyData = chi.Inlines.LastInline as Run;
-                            string NameandDate = ExpandPropertyContract.Text;
-                            string Comment = ExpandPropertyData.Text;
+                            Run Person = chi.Inlines.FirstInline as Run;
+                            Run Remark = chi.Inlines.LastInline as Run;
+                            string NameandDate = Person.Text;
+                            string Comment = Remark.Text;
                             Content.CreateCell(0).SetCellValue(NameandDate);
                             Content.CreateCell(3).SetCellValue(Comment);
-                            Content.GetCell(0).CellStyle = (XSSFCellStyle)AuthorCell;
-                            Content.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
-                            Content.GetCell(3).CellStyle = (XSSFCellStyle)DataCell;
+                            Content.GetCell(0).CellStyle = AuthorCell;
+                            Content.GetCell(0).CellStyle.SetFont(Boldfont);
+                            Content.GetCell(3).CellStyle = DataCell;
                             for (int j = 4; j < 10; j++)
                             {
-                                Content.CreateCell(j).CellStyle = (XSSFCellStyle)DataCell;
+                                Content.CreateCell(j).CellStyle = DataCell;
                             }
 
-                            NPOI.SS.Util.CellRangeAddress Firstat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
-                            NPOI.SS.Util.CellRangeAddress Secondat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
-                            ws.AddMergedRegion(Firstat);
-                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
+                            NPOI.SS.Util.CellRangeAddress NameRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
+                            NPOI.SS.Util.CellRangeAddress CommentRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
+                            ws.AddMergedRegion(NameRange);
+                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, NameRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, CommentRange, ws, wb);
+                            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, CommentRange, ws, wb);
                             ccount++;
                         }
                     }
@@ -1190,14 +1187,14 @@ namespace PerformanceAppraisal
             ccount++;
             XSSFRow Final = (XSSFRow)ws.CreateRow(ccount);
             Final.CreateCell(0).SetCellValue("Final Comments");
-            Final.GetCell(0).CellStyle = (XSSFCellStyle)OpenEndedQHeader;
-            Final.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)OpenEndedQHeaderFont);
+            Final.GetCell(0).CellStyle = OpenEndedQHeader;
+            Final.GetCell(0).CellStyle.SetFont(OpenEndedQHeaderFont);
             NPOI.SS.Util.CellRangeAddress RangeFinal = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 9);
             ws.AddMergedRegion(RangeFinal);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, RangeFinal, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, RangeFinal, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, RangeFinal, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, RangeFinal, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, RangeFinal, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, RangeFinal, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, RangeFinal, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, RangeFinal, ws, wb);
             ccount++;
             foreach (var child in VAF.stackPanel.Children)
             {
@@ -1205,32 +1202,32 @@ namespace PerformanceAppraisal
                 {
                     XSSFRow Content = (XSSFRow)ws.CreateRow(ccount);
                     TextBlock chi = child as TextBlock;
-                    Run ExpandPropertyContract = chi.Inlines.FirstInline as Run;
-                    Run ExpandPropertyData = chi.Inlines.LastInline as Run;
-                    string NameandDate = ExpandPropertyContract.Text.Split(':')[0];
+                    Run Person = chi.Inlines.FirstInline as Run;
+                    Run Remark = chi.Inlines.LastInline as Run;
+                    string NameandDate = Person.Text.Split(':')[0];
 
                     Content.CreateCell(0).SetCellValue(NameandDate);
-                    Content.CreateCell(3).SetCellValue(ExpandPropertyData.Text.Trim());
-                    Content.GetCell(0).CellStyle = (XSSFCellStyle)AuthorCell;
-                    Content.GetCell(3).CellStyle = (XSSFCellStyle)DataCell;
-                    Content.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)Boldfont);
+                    Content.CreateCell(3).SetCellValue(Remark.Text.Trim());
+                    Content.GetCell(0).CellStyle = AuthorCell;
+                    Content.GetCell(3).CellStyle = DataCell;
+                    Content.GetCell(0).CellStyle.SetFont(Boldfont);
                     for (int j = 4; j < 10; j++)
                     {
-                        Content.CreateCell(j).CellStyle = (XSSFCellStyle)DataCell;
+                        Content.CreateCell(j).CellStyle = DataCell;
                     }
 
-                    NPOI.SS.Util.CellRangeAddress Firstat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
-                    NPOI.SS.Util.CellRangeAddress Secondat = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
-                    ws.AddMergedRegion(Firstat);
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Firstat, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.CellRangeAddress NameRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 2);
+                    NPOI.SS.Util.CellRangeAddress CommentRange = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 3, 9);
+                    ws.AddMergedRegion(NameRange);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, NameRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, NameRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, NameRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, NameRange, ws, wb);
 
-                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
-                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, Secondat, (ISheet)ws, (IWorkbook)wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Thin, CommentRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Thin, CommentRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, CommentRange, ws, wb);
+                    NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, CommentRange, ws, wb);
                     ccount++;
                 }
             }
@@ -1239,60 +1236,60 @@ namespace PerformanceAppraisal
             ccount++;
             XSSFRow AppraiserEndorse = (XSSFRow)ws.CreateRow(ccount);
             AppraiserEndorse.CreateCell(0).SetCellValue("Appraiser's Endorsement");
-            AppraiserEndorse.GetCell(0).CellStyle = (XSSFCellStyle)appraisertitleGridStyle;
-            AppraiserEndorse.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)AppraiserBoldfont);
+            AppraiserEndorse.GetCell(0).CellStyle = appraisertitleGridStyle;
+            AppraiserEndorse.GetCell(0).CellStyle.SetFont(AppraiserBoldfont);
             NPOI.SS.Util.CellRangeAddress AppraiserEdorsement = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 0, 3);
             ws.AddMergedRegion(AppraiserEdorsement);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, AppraiserEdorsement, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, AppraiserEdorsement, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, AppraiserEdorsement, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, AppraiserEdorsement, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, AppraiserEdorsement, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, AppraiserEdorsement, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, AppraiserEdorsement, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, AppraiserEdorsement, ws, wb);
 
             AppraiserEndorse.CreateCell(4).SetCellValue("Signature");
-            AppraiserEndorse.GetCell(4).CellStyle = (XSSFCellStyle)appraisertitleGridStyle;
-            AppraiserEndorse.GetCell(4).CellStyle.SetFont((NPOI.SS.UserModel.IFont)AppraiserBoldfont);
+            AppraiserEndorse.GetCell(4).CellStyle = appraisertitleGridStyle;
+            AppraiserEndorse.GetCell(4).CellStyle.SetFont(AppraiserBoldfont);
             NPOI.SS.Util.CellRangeAddress Signature = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 4, 6);
             ws.AddMergedRegion(Signature);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Signature, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Signature, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Signature, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Signature, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Signature, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Signature, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Signature, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Signature, ws, wb);
 
             AppraiserEndorse.CreateCell(7).SetCellValue("Date");
-            AppraiserEndorse.GetCell(7).CellStyle = (XSSFCellStyle)appraisertitleGridStyle;
-            AppraiserEndorse.GetCell(7).CellStyle.SetFont((NPOI.SS.UserModel.IFont)AppraiserBoldfont);
+            AppraiserEndorse.GetCell(7).CellStyle = appraisertitleGridStyle;
+            AppraiserEndorse.GetCell(7).CellStyle.SetFont(AppraiserBoldfont);
             NPOI.SS.Util.CellRangeAddress Date = new NPOI.SS.Util.CellRangeAddress(ccount, ccount, 7, 9);
             ws.AddMergedRegion(Date);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Date, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Date, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Date, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Date, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, Date, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, Date, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, Date, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, Date, ws, wb);
             ccount++;
 
             XSSFRow HOD = (XSSFRow)ws.CreateRow(ccount);
             HOD.CreateCell(0).SetCellValue("Head of Department");
-            HOD.GetCell(0).CellStyle = (XSSFCellStyle)HODBold;
-            HOD.GetCell(0).CellStyle.SetFont((NPOI.SS.UserModel.IFont)HODfont);
+            HOD.GetCell(0).CellStyle = HODBold;
+            HOD.GetCell(0).CellStyle.SetFont(HODfont);
             NPOI.SS.Util.CellRangeAddress HODZ = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 4, 0, 3);
             ws.AddMergedRegion(HODZ);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, HODZ, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, HODZ, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, HODZ, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, HODZ, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, HODZ, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, HODZ, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Medium, HODZ, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, HODZ, ws, wb);
 
             NPOI.SS.Util.CellRangeAddress HODT = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 4, 4, 6);
             ws.AddMergedRegion(HODT);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, HODT, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, HODT, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, HODT, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, HODT, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, HODT, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, HODT, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, HODT, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Thin, HODT, ws, wb);
 
             NPOI.SS.Util.CellRangeAddress HODD = new NPOI.SS.Util.CellRangeAddress(ccount, ccount + 4, 7, 9);
             ws.AddMergedRegion(HODD);
-            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, HODD, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, HODD, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, HODD, (ISheet)ws, (IWorkbook)wb);
-            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, HODD, (ISheet)ws, (IWorkbook)wb);
+            NPOI.SS.Util.RegionUtil.SetBorderTop((int)BorderStyle.Medium, HODD, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderBottom((int)BorderStyle.Medium, HODD, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderLeft((int)BorderStyle.Thin, HODD, ws, wb);
+            NPOI.SS.Util.RegionUtil.SetBorderRight((int)BorderStyle.Medium, HODD, ws, wb);
         }
     }
 }

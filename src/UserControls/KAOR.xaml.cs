@@ -198,15 +198,15 @@ namespace PerformanceAppraisal.UserControls
                 RowDefinition R = new RowDefinition();
                 R.MinHeight = 100;
                 R.Height = GridLength.Auto;
-                MaingGrid.RowDefinitions.Add(R);
+                MainGrid.RowDefinitions.Add(R);
                 for (int i = 0; i < 4; i++)
                 {
                     TextBox tb = new TextBox();
                     tb.SpellCheck.IsEnabled = true;
                     tb.FontSize = txtfontsize;
                     tb.TextWrapping = TextWrapping.Wrap;
-                    MaingGrid.Children.Add(tb);
-                    Grid.SetRow(tb, MaingGrid.RowDefinitions.Count() - 1);
+                    MainGrid.Children.Add(tb);
+                    Grid.SetRow(tb, MainGrid.RowDefinitions.Count() - 1);
                     Grid.SetColumn(tb, i);
                 }
             }
@@ -215,15 +215,15 @@ namespace PerformanceAppraisal.UserControls
                 RowDefinition R = new RowDefinition();
                 R.MinHeight = 100;
                 R.Height = GridLength.Auto;
-                MaingGrid.RowDefinitions.Add(R);
+                MainGrid.RowDefinitions.Add(R);
                 for (int i = 0; i < 4; i++)
                 {
                     TextBox tb = new TextBox();
                     tb.SpellCheck.IsEnabled = true;
                     tb.FontSize = txtfontsize;
                     tb.TextWrapping = TextWrapping.Wrap;
-                    MaingGrid.Children.Add(tb);
-                    Grid.SetRow(tb, MaingGrid.RowDefinitions.Count() - 1);
+                    MainGrid.Children.Add(tb);
+                    Grid.SetRow(tb, MainGrid.RowDefinitions.Count() - 1);
                     Grid.SetColumn(tb, i);
                     var row2 = DT.AsEnumerable().Where(a => a.Field<int>("question") == i + 1 + ((j - 1) * 4));
                     foreach (DataRow X in row2)
@@ -238,7 +238,7 @@ namespace PerformanceAppraisal.UserControls
             if (level > 1 | viewing)
             {
                 AddRow.IsEnabled = false;
-                MaingGrid.IsHitTestVisible = false;
+                MainGrid.IsHitTestVisible = false;
                 Commenttxtbox.IsHitTestVisible = false;
             }
 
@@ -298,15 +298,15 @@ namespace PerformanceAppraisal.UserControls
             RowDefinition R = new RowDefinition();
             R.MinHeight = 100;
             R.Height = GridLength.Auto;
-            MaingGrid.RowDefinitions.Add(R);
+            MainGrid.RowDefinitions.Add(R);
             for (int i = 0; i < 4; i++)
             {
                 TextBox tb = new TextBox();
                 tb.SpellCheck.IsEnabled = true;
                 tb.FontSize = txtfontsize;
                 tb.TextWrapping = TextWrapping.Wrap;
-                MaingGrid.Children.Add(tb);
-                Grid.SetRow(tb, MaingGrid.RowDefinitions.Count() - 1);
+                MainGrid.Children.Add(tb);
+                Grid.SetRow(tb, MainGrid.RowDefinitions.Count() - 1);
                 Grid.SetColumn(tb, i);
             }
 
@@ -351,14 +351,14 @@ namespace PerformanceAppraisal.UserControls
 
                 if (level == 1)
                 {
-                    for (int i = 0; i < MaingGrid.RowDefinitions.Count(); i++)
+                    for (int i = 0; i < MainGrid.RowDefinitions.Count(); i++)
                     {
 
                         string valuess = null;
                         bool ifadd = false;
                         for (int j = 0; j < 4; j++)
                         {
-                            var tb = MaingGrid.Children.Cast<UIElement>().First(e => Grid.GetRow(e) == i && Grid.GetColumn(e) == j) as TextBox;
+                            var tb = MainGrid.Children.Cast<UIElement>().First(e => Grid.GetRow(e) == i && Grid.GetColumn(e) == j) as TextBox;
                             if (!string.IsNullOrWhiteSpace(tb.Text.Trim()))
                             {
                                 ifadd = true;
@@ -368,7 +368,7 @@ namespace PerformanceAppraisal.UserControls
                         {
                             for (int j = 0; j < 4; j++)
                             {
-                                var tb = MaingGrid.Children.Cast<UIElement>().First(e => Grid.GetRow(e) == i && Grid.GetColumn(e) == j) as TextBox;
+                                var tb = MainGrid.Children.Cast<UIElement>().First(e => Grid.GetRow(e) == i && Grid.GetColumn(e) == j) as TextBox;
                                 valuess = valuess + "(" + formid + "," + section.ToString() + "," + num.ToString() + ",'" + DataEncrypt.Encrypt(tb.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
                                 num++;
                             }
