@@ -164,7 +164,7 @@ namespace PerformanceAppraisal
                 {
                     q = reco.CreateInsertStatement();
                 }
-                catch (Exception ne)
+                catch (Exception)
                 {
 
                 }
@@ -349,7 +349,7 @@ namespace PerformanceAppraisal
 
                                 recommendationList.Add(reader[2].ToString(), Convert.ToInt32(recommendationstring));
                             }
-                            catch (Exception e)
+                            catch (Exception)
                             {
                                 //do nothing
                             }
@@ -367,24 +367,24 @@ namespace PerformanceAppraisal
                            
 
                                 TextBlock scoreBlk = new TextBlock();
-                            string numand = reader[4].ToString();
+                            string scoreText = reader[4].ToString();
 
                             try
                             {
-                                numand = DataEncrypt.Decrypt(reader[4].ToString(), DataEncrypt.pass);
+                                scoreText = DataEncrypt.Decrypt(reader[4].ToString(), DataEncrypt.pass);
                             }
                             catch
                             {
-                                numand = reader[4].ToString();
+                                scoreText = reader[4].ToString();
                             }
 
-                            if (String.IsNullOrWhiteSpace(numand))
+                            if (String.IsNullOrWhiteSpace(scoreText))
                             {
                                 Score = 0;
                             }
                             else
                             {
-                                Score = Convert.ToInt32(numand);
+                                Score = Convert.ToInt32(scoreText);
                             }
                                 scoreBlk.Text = Score.ToString();
                                 scoreBlk.FontSize = Normalfontsize;
@@ -634,9 +634,9 @@ namespace PerformanceAppraisal
                 //body
                 int optionCounter = 1;
                 int maxScore = 0;
-                foreach (KeyValuePair<int, questione> quests in questions)
+                foreach (KeyValuePair<int, questione> eca in questions)
                 {
-                    questione que = quests.Value;
+                    questione que = eca.Value;
 
                     RowDefinition rdef = new RowDefinition();
                     rdef.Height = new GridLength(OptionHeight);
@@ -705,16 +705,16 @@ namespace PerformanceAppraisal
 
                                     foreach (DataRow row in subSet)
                                     {
-                                        string que1 = row[3].ToString();
+                                        string answer = row[3].ToString();
                                         try
                                         {
-                                            que1 =DataEncrypt.Decrypt( row[3].ToString(), DataEncrypt.pass);
+                                            answer =DataEncrypt.Decrypt( row[3].ToString(), DataEncrypt.pass);
                                         }
                                         catch
                                         {
-                                            que1 = row[3].ToString();
+                                            answer = row[3].ToString();
                                         }
-                                    if (Convert.ToInt32(row[4]) == (i + 1) && (Convert.ToInt32(que1) == Convert.ToInt32(weightage[j])))
+                                    if (Convert.ToInt32(row[4]) == (i + 1) && (Convert.ToInt32(answer) == Convert.ToInt32(weightage[j])))
                                     {
                                         Rectangle CC = new Rectangle();
                                         CC.Fill = new SolidColorBrush(Colors.Yellow);
@@ -752,16 +752,16 @@ namespace PerformanceAppraisal
 
                                     foreach (DataRow row in subSet)
                                     {
-                                        string que1 = row[3].ToString();
+                                        string answer = row[3].ToString();
                                         try
                                         {
-                                            que1 = DataEncrypt.Decrypt(row[3].ToString(), DataEncrypt.pass);
+                                            answer = DataEncrypt.Decrypt(row[3].ToString(), DataEncrypt.pass);
                                         }
                                         catch
                                         {
-                                            que1 = row[3].ToString();
+                                            answer = row[3].ToString();
                                         }
-                                        if (Convert.ToInt32(row[4]) == (i + 1) && (Convert.ToInt32(que1) == Convert.ToInt32(weightage[j])))
+                                        if (Convert.ToInt32(row[4]) == (i + 1) && (Convert.ToInt32(answer) == Convert.ToInt32(weightage[j])))
                                         {
                                             choiceValue.Background = new SolidColorBrush(Colors.Yellow);
                                         g.Tag = weightage[j];
@@ -792,9 +792,9 @@ namespace PerformanceAppraisal
                 TScore = TScore + maxScore;
                 QuestionGrids.Add(g);
                 MainGrid.Children.Add(g);
-                RowDefinition rondef = new RowDefinition();
-                rondef.Height = new GridLength(totalheight);
-                MainGrid.RowDefinitions.Add(rondef);
+                RowDefinition rowDef = new RowDefinition();
+                rowDef.Height = new GridLength(totalheight);
+                MainGrid.RowDefinitions.Add(rowDef);
                 Grid.SetRow(g, gridnumber);
                 Grid.SetColumn(g, 0);
                 gridnumber++;
@@ -818,22 +818,22 @@ namespace PerformanceAppraisal
 
                     }
                     var subv = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 1 select a;
-                    DataTable exception = new DataTable();
-                    if (subv.Any()) { exception = subv.CopyToDataTable(); }
-                    UserControls.ECA quests = new UserControls.ECA(formid.ToString(), exception, level, FormType, Appraisers, false,userChoice);
-                    TScore = TScore + quests.MaxScore;
-                    quests.appraisalForm = this;
-                    OpenEndedControlsList.Add(quests);
-                    MainGrid.Children.Add(quests);
-                    Grid.SetRow(quests, (gridnumber));
-                    Grid.SetColumn(quests, 0);
-                    quests.Margin = new Thickness(0, 0, 0, 20);
+                    DataTable answers = new DataTable();
+                    if (subv.Any()) { answers = subv.CopyToDataTable(); }
+                    UserControls.ECA eca = new UserControls.ECA(formid.ToString(), answers, level, FormType, Appraisers, false,userChoice);
+                    TScore = TScore + eca.MaxScore;
+                    eca.appraisalForm = this;
+                    OpenEndedControlsList.Add(eca);
+                    MainGrid.Children.Add(eca);
+                    Grid.SetRow(eca, (gridnumber));
+                    Grid.SetColumn(eca, 0);
+                    eca.Margin = new Thickness(0, 0, 0, 20);
                     gridnumber++;
 
                     var subv1 = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 2 select a;
-                    DataTable exception1 = new DataTable();
-                    if (subv1.Any()) { exception1 = subv1.CopyToDataTable(); }
-                    UserControls.Comment strength = new UserControls.Comment("Strength", formid.ToString(), 2, exception1, level, FormType, false,userChoice);
+                    DataTable answers1 = new DataTable();
+                    if (subv1.Any()) { answers1 = subv1.CopyToDataTable(); }
+                    UserControls.Comment strength = new UserControls.Comment("Strength", formid.ToString(), 2, answers1, level, FormType, false,userChoice);
 
                     Grid.SetRow(strength, gridnumber);
                     Grid.SetColumn(strength, 0);
@@ -844,9 +844,9 @@ namespace PerformanceAppraisal
                     //weaknesses
 
                     var subv2 = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 3 select a;
-                    DataTable exception2 = new DataTable();
-                    if (subv2.Any()) { exception2 = subv2.CopyToDataTable(); }
-                    UserControls.Comment weaknesses = new UserControls.Comment("Weaknesses", formid.ToString(), 3, exception2, level, FormType, false,userChoice);
+                    DataTable answers2 = new DataTable();
+                    if (subv2.Any()) { answers2 = subv2.CopyToDataTable(); }
+                    UserControls.Comment weaknesses = new UserControls.Comment("Weaknesses", formid.ToString(), 3, answers2, level, FormType, false,userChoice);
                     MainGrid.Children.Add(weaknesses);
 
                     Grid.SetRow(weaknesses, gridnumber);
@@ -857,9 +857,9 @@ namespace PerformanceAppraisal
 
                         //Development Plan
                     var subv3 = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 4 select a;
-                    DataTable exception3 = new DataTable();
-                    if (subv3.Any()) { exception3 = subv3.CopyToDataTable(); }
-                    UserControls.Comment dev = new UserControls.Comment("Development Plan", formid.ToString(), 4, exception3, level, FormType, false,userChoice);
+                    DataTable answers3 = new DataTable();
+                    if (subv3.Any()) { answers3 = subv3.CopyToDataTable(); }
+                    UserControls.Comment dev = new UserControls.Comment("Development Plan", formid.ToString(), 4, answers3, level, FormType, false,userChoice);
                     MainGrid.Children.Add(dev);
                     Grid.SetRow(dev, gridnumber);
                     dev.Margin = new Thickness(0, 0, 0, 20);
@@ -869,9 +869,9 @@ namespace PerformanceAppraisal
 
                     //Training
                     var subv4 = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 5 select a;
-                    DataTable exception4 = new DataTable();
-                    if (subv4.Any()) { exception4 = subv4.CopyToDataTable(); }
-                    UserControls.Comment train = new UserControls.Comment("Training/Improvement Plan", formid.ToString(), 5, exception4, level, FormType, false,userChoice);
+                    DataTable answers4 = new DataTable();
+                    if (subv4.Any()) { answers4 = subv4.CopyToDataTable(); }
+                    UserControls.Comment train = new UserControls.Comment("Training/Improvement Plan", formid.ToString(), 5, answers4, level, FormType, false,userChoice);
 
                     Grid.SetRow(train, gridnumber);
                     train.Margin = new Thickness(0, 0, 0, 20);
@@ -909,9 +909,9 @@ namespace PerformanceAppraisal
                         MainGrid.RowDefinitions.Add(r);
                     }
                     var subv5 = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 6 select a;
-                    DataTable exception5 = new DataTable();
-                    if (subv5.Any()) { exception5 = subv5.CopyToDataTable(); }
-                    UserControls.KAOR kaor = new UserControls.KAOR(formid.ToString(), 6, exception5, level, this, 50,Appraisers,userChoice,false);
+                    DataTable answers5 = new DataTable();
+                    if (subv5.Any()) { answers5 = subv5.CopyToDataTable(); }
+                    UserControls.KAOR kaor = new UserControls.KAOR(formid.ToString(), 6, answers5, level, this, 50,Appraisers,userChoice,false);
                     TScore = TScore + 50;
                     MainGrid.Children.Add(kaor);
                     Grid.SetRow(kaor, (gridnumber));
@@ -920,50 +920,50 @@ namespace PerformanceAppraisal
                     gridnumber++;
 
                     var subv6 = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 1 select a;
-                    DataTable exception6 = new DataTable();
-                    if (subv6.Any()) { exception6 = subv6.CopyToDataTable(); }
-                    UserControls.ECA questss = new UserControls.ECA(formid.ToString(), exception6, level, FormType, Appraisers, false, userChoice);
-                    TScore = TScore + questss.MaxScore;
-                    questss.appraisalForm = this;
-                    OpenEndedControlsList.Add(questss);
-                    MainGrid.Children.Add(questss);
-                    Grid.SetRow(questss, (gridnumber));
-                    Grid.SetColumn(questss, 0);
-                    questss.Margin = new Thickness(0, 0, 0, 20);
+                    DataTable answers6 = new DataTable();
+                    if (subv6.Any()) { answers6 = subv6.CopyToDataTable(); }
+                    UserControls.ECA eca1 = new UserControls.ECA(formid.ToString(), answers6, level, FormType, Appraisers, false, userChoice);
+                    TScore = TScore + eca1.MaxScore;
+                    eca1.appraisalForm = this;
+                    OpenEndedControlsList.Add(eca1);
+                    MainGrid.Children.Add(eca1);
+                    Grid.SetRow(eca1, (gridnumber));
+                    Grid.SetColumn(eca1, 0);
+                    eca1.Margin = new Thickness(0, 0, 0, 20);
                     gridnumber++;
 
 
                     if (level > 1)
                     {
                         var subv1a = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 2 select a;
-                        DataTable exception1a = new DataTable();
-                        if (subv1a.Any()) { exception1a = subv1a.CopyToDataTable(); }
-                        UserControls.Comment strengths = new UserControls.Comment("Strength", formid.ToString(), 2, exception1a, level, FormType, false,userChoice);
+                        DataTable answers1a = new DataTable();
+                        if (subv1a.Any()) { answers1a = subv1a.CopyToDataTable(); }
+                        UserControls.Comment strength1 = new UserControls.Comment("Strength", formid.ToString(), 2, answers1a, level, FormType, false,userChoice);
 
-                        Grid.SetRow(strengths, gridnumber);
-                        Grid.SetColumn(strengths, 0);
-                        strengths.Margin = new Thickness(0, 0, 0, 20);
-                        MainGrid.Children.Add(strengths);
+                        Grid.SetRow(strength1, gridnumber);
+                        Grid.SetColumn(strength1, 0);
+                        strength1.Margin = new Thickness(0, 0, 0, 20);
+                        MainGrid.Children.Add(strength1);
                         gridnumber++;
-                        OpenEndedControlsList.Add(strengths);
+                        OpenEndedControlsList.Add(strength1);
 
                         //weaknesses
                         var subv2a = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 3 select a;
-                        DataTable exception2a = new DataTable();
-                        if (subv2a.Any()) { exception2a = subv2a.CopyToDataTable(); }
-                        UserControls.Comment weaknessess = new UserControls.Comment("Weaknesses", formid.ToString(), 3, exception2a, level, FormType, false,userChoice);
-                        MainGrid.Children.Add(weaknessess);
-                        Grid.SetRow(weaknessess, gridnumber);
-                        Grid.SetColumn(weaknessess, 0);
-                        weaknessess.Margin = new Thickness(0, 0, 0, 20);
+                        DataTable answers2a = new DataTable();
+                        if (subv2a.Any()) { answers2a = subv2a.CopyToDataTable(); }
+                        UserControls.Comment weaknesses1 = new UserControls.Comment("Weaknesses", formid.ToString(), 3, answers2a, level, FormType, false,userChoice);
+                        MainGrid.Children.Add(weaknesses1);
+                        Grid.SetRow(weaknesses1, gridnumber);
+                        Grid.SetColumn(weaknesses1, 0);
+                        weaknesses1.Margin = new Thickness(0, 0, 0, 20);
                         gridnumber++;
-                        OpenEndedControlsList.Add(weaknessess);
+                        OpenEndedControlsList.Add(weaknesses1);
 
                         //Development Plan
                         var subv3a = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 4 select a;
-                        DataTable exception3a = new DataTable();
-                        if (subv3a.Any()) { exception3a = subv3a.CopyToDataTable(); }
-                        UserControls.Comment dev1 = new UserControls.Comment("Development Plan", formid.ToString(), 4, exception3a, level, FormType, false,userChoice);
+                        DataTable answers3a = new DataTable();
+                        if (subv3a.Any()) { answers3a = subv3a.CopyToDataTable(); }
+                        UserControls.Comment dev1 = new UserControls.Comment("Development Plan", formid.ToString(), 4, answers3a, level, FormType, false,userChoice);
                         MainGrid.Children.Add(dev1);
                         Grid.SetRow(dev1, gridnumber);
                         dev1.Margin = new Thickness(0, 0, 0, 20);
@@ -973,9 +973,9 @@ namespace PerformanceAppraisal
 
                         //Training 
                         var subv4a = from a in OpenendedQuestionDT.AsEnumerable() where a.Field<int>("section") == 5 select a;
-                        DataTable exception4a = new DataTable();
-                        if (subv4a.Any()) { exception4a = subv4a.CopyToDataTable(); }
-                        UserControls.Comment train1 = new UserControls.Comment("Training/Improvement Plan", formid.ToString(), 5, exception4a, level, FormType,false,userChoice);
+                        DataTable answers4a = new DataTable();
+                        if (subv4a.Any()) { answers4a = subv4a.CopyToDataTable(); }
+                        UserControls.Comment train1 = new UserControls.Comment("Training/Improvement Plan", formid.ToString(), 5, answers4a, level, FormType,false,userChoice);
 
                         Grid.SetRow(train1, gridnumber);
                         train1.Margin = new Thickness(0, 0, 0, 20);
