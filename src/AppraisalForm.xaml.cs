@@ -102,7 +102,7 @@ namespace PerformanceAppraisal
                 //set formsize accordingly
                 case 1:
                     Normalfontsize = 14;
-                    Formm.RowDefinitions[0].Height = new GridLength(108, GridUnitType.Pixel);
+                    FormGrid.RowDefinitions[0].Height = new GridLength(108, GridUnitType.Pixel);
                     FinalComments.RowDefinitions[0].Height = new GridLength(30, GridUnitType.Pixel);
                     Commenttxtbox.FontSize = 12;
                     TitleFont = 14;
@@ -115,7 +115,7 @@ namespace PerformanceAppraisal
                 case 0:
                 default:
                     Normalfontsize = 16;
-                    Formm.RowDefinitions[0].Height = new GridLength(118, GridUnitType.Pixel);
+                    FormGrid.RowDefinitions[0].Height = new GridLength(118, GridUnitType.Pixel);
                     FinalComments.RowDefinitions[0].Height = new GridLength(35, GridUnitType.Pixel);
                     Commenttxtbox.FontSize = 14;
                     TitleFont = 16;
@@ -126,7 +126,7 @@ namespace PerformanceAppraisal
                     break;
                 case 3:
                     Normalfontsize = 20;
-                    Formm.RowDefinitions[0].Height = new GridLength(145, GridUnitType.Pixel);
+                    FormGrid.RowDefinitions[0].Height = new GridLength(145, GridUnitType.Pixel);
                     FinalComments.RowDefinitions[0].Height = new GridLength(40, GridUnitType.Pixel);
                     Commenttxtbox.FontSize = 16;
                     TitleFont = 20;

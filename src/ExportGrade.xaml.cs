@@ -591,14 +591,14 @@ namespace PerformanceAppraisal
                     Ranking4.GetCell(10 + k).SetCellFormula("(" + ABC[k] + (dt.Rows.Count + group.Rows.Count + 8 + 1).ToString() + "/P" + (dt.Rows.Count + group.Rows.Count + 8 + 1).ToString() + ")");
                 }
 
-                XSSFCellStyle systememployee1 = (XSSFCellStyle)wb.CreateCellStyle();
-                systememployee1.FillForegroundColor = IndexedColors.Yellow.Index;
-                systememployee1.FillPattern = FillPattern.SolidForeground;
-                systememployee1.BorderRight = BorderStyle.Medium;
-                systememployee1.BorderLeft = BorderStyle.Medium;
-                systememployee1.BorderTop = BorderStyle.Thin;
-                systememployee1.BorderBottom = BorderStyle.Thin;
-                systememployee1.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
+                XSSFCellStyle highlightStyle = (XSSFCellStyle)wb.CreateCellStyle();
+                highlightStyle.FillForegroundColor = IndexedColors.Yellow.Index;
+                highlightStyle.FillPattern = FillPattern.SolidForeground;
+                highlightStyle.BorderRight = BorderStyle.Medium;
+                highlightStyle.BorderLeft = BorderStyle.Medium;
+                highlightStyle.BorderTop = BorderStyle.Thin;
+                highlightStyle.BorderBottom = BorderStyle.Thin;
+                highlightStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
 
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
@@ -606,7 +606,7 @@ namespace PerformanceAppraisal
 
                     for (int k = 19; k < 22; k++)
                     {
-                        rs.GetCell(k).CellStyle = systememployee1;
+                        rs.GetCell(k).CellStyle = highlightStyle;
                     }
                 }
 

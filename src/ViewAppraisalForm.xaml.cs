@@ -21,7 +21,7 @@ namespace PerformanceAppraisal
     public partial class ViewAppraisalForm : Window
     {
         /// <summary>
-        /// Easy Accesss
+        /// Easy Access
         /// </summary>
         private string SQLAttach = "Attach Database '" + File.ReadAllText(@"..\EMPLOYEE_DB_Location.txt").Replace("'", "''") + @"' as employees";
         private SQLiteConnection conn = new SQLiteConnection("Data Source = AppraisalDB");
@@ -67,11 +67,11 @@ namespace PerformanceAppraisal
             int textboxSize = 16;
             int normalSize = 14;
 
-            using (SQLiteConnection connn = new SQLiteConnection(conn))
+            using (SQLiteConnection connection = new SQLiteConnection(conn))
             {
-                using (SQLiteCommand cmd = new SQLiteCommand(SQLAttach, connn))
+                using (SQLiteCommand cmd = new SQLiteCommand(SQLAttach, connection))
                 {
-                    connn.Open();
+                    connection.Open();
                     cmd.CommandText = "select name from session where sessionid = " + sessionid;
                     try
                     {
@@ -93,7 +93,7 @@ namespace PerformanceAppraisal
             {
                 case 1:
                     textboxSize = 14;
-                    Formm.RowDefinitions[0].Height = new GridLength(108, GridUnitType.Pixel);
+                    FormGrid.RowDefinitions[0].Height = new GridLength(108, GridUnitType.Pixel);
                     FinalComments.RowDefinitions[0].Height = new GridLength(30, GridUnitType.Pixel);
                     Commenttxtbox.FontSize = 12;
                     normalSize = 12;
@@ -102,7 +102,7 @@ namespace PerformanceAppraisal
                 case 2:
                 default:
                     textboxSize = 16;
-                    Formm.RowDefinitions[0].Height = new GridLength(118, GridUnitType.Pixel);
+                    FormGrid.RowDefinitions[0].Height = new GridLength(118, GridUnitType.Pixel);
                     FinalComments.RowDefinitions[0].Height = new GridLength(35, GridUnitType.Pixel);
                     Commenttxtbox.FontSize = 14;
                     normalSize = 14;
@@ -110,7 +110,7 @@ namespace PerformanceAppraisal
 
                 case 3:
                     textboxSize = 20;
-                    Formm.RowDefinitions[0].Height = new GridLength(145, GridUnitType.Pixel);
+                    FormGrid.RowDefinitions[0].Height = new GridLength(145, GridUnitType.Pixel);
                     FinalComments.RowDefinitions[0].Height = new GridLength(40, GridUnitType.Pixel);
                     Commenttxtbox.FontSize = 16;
                     normalSize = 16;
@@ -156,11 +156,11 @@ namespace PerformanceAppraisal
 
             }
 
-            using (SQLiteConnection connn = new SQLiteConnection(conn))
+            using (SQLiteConnection connection = new SQLiteConnection(conn))
             {
-                using (SQLiteCommand cmd = new SQLiteCommand(SQLAttach, connn))
+                using (SQLiteCommand cmd = new SQLiteCommand(SQLAttach, connection))
                 {
-                    connn.Open();
+                    connection.Open();
                     cmd.ExecuteNonQuery();
                     if (level < 6)
                     {
@@ -761,7 +761,7 @@ namespace PerformanceAppraisal
             Grid grd = (Grid)btn.Parent;
             Grid FinalGrd = (Grid)grd.Parent;
             List<Grid> grids = new List<Grid>();
-            List<Control> controlss = new List<Control>();
+            List<Control> buttons = new List<Control>();
 
             foreach (var child in FinalGrd.Children)
             {
@@ -777,12 +777,12 @@ namespace PerformanceAppraisal
                 {
                     if (c.GetType() == typeof(Button))
                     {
-                        controlss.Add(c as Control);
+                        buttons.Add(c as Control);
                     }
                 }
             }
 
-            foreach (var ctrl in controlss)
+            foreach (var ctrl in buttons)
             {
                 ctrl.Background = new SolidColorBrush(Colors.Transparent);
             }
@@ -914,34 +914,29 @@ namespace PerformanceAppraisal
         {
             List<object> controls = new List<object>();
 
-            controls.Add(Kuningas);
+            controls.Add(HeaderGrid);
 
             foreach (var x in MainGrid.Children)
             {
                 if (x is MCQ)
                 {
-                    var MCQx = x as MCQ;
-                    controls.Add(MCQx);
+                    controls.Add(x);
                 }
                 if (x is ECA)
                 {
-                    var ECAx = x as ECA;
-                    controls.Add(ECAx);
+                    controls.Add(x);
                 }
                 if (x is Comment)
                 {
-                    var Commentx = x as Comment;
-                    controls.Add(Commentx);
+                    controls.Add(x);
                 }
                 if (x is Recommendation)
                 {
-                    var Recox = x as Recommendation;
-                    controls.Add(Recox);
+                    controls.Add(x);
                 }
                 if (x is KAOR)
                 {
-                    var KAORx = x as KAOR;
-                    controls.Add(KAORx);
+                    controls.Add(x);
                 }
 
 

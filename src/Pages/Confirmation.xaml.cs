@@ -430,14 +430,14 @@ namespace PerformanceAppraisal.Pages
 
         private void submitClick(object sender, RoutedEventArgs e)
         {
-            var buttton = sender as Button;
+            var button = sender as Button;
             using (SQLite.SQLiteConnection conn = new SQLite.SQLiteConnection(@"Data Source = AppraisalDB"))
             {
                 var email = "";
                 var emailFound = false;
                 using (SQLite.SQLiteCommand cmd = new SQLite.SQLiteCommand(@"select ac.email,a.appraiseremp,a.name from appraiser a left join accounts ac on ac.emp = a.appraiseremp where formid = @formid group by email order by level asc", conn))
                 {
-                    cmd.Parameters.AddWithValue("@formid", Convert.ToInt64(buttton.Tag.ToString()));
+                    cmd.Parameters.AddWithValue("@formid", Convert.ToInt64(button.Tag.ToString()));
                     conn.Open();
                     SQLite.SQLiteDataReader reader1 = cmd.ExecuteReader();
                     bool currentEmp = false;

@@ -83,11 +83,11 @@ namespace PerformanceAppraisal.UserControls
                 NameHolder.Height = 30;
                 Rectangle Rec = new Rectangle();
                 Rec.Fill = new SolidColorBrush(Colors.Gainsboro);
-                TextBlock For = new TextBlock();
-                For.FontSize = txtfontsize;
-                For.HorizontalAlignment = HorizontalAlignment.Center;
-                For.Text = (i + 1).ToString();
-                NameHolder.Children.Add(For);
+                TextBlock numberBlock = new TextBlock();
+                numberBlock.FontSize = txtfontsize;
+                numberBlock.HorizontalAlignment = HorizontalAlignment.Center;
+                numberBlock.Text = (i + 1).ToString();
+                NameHolder.Children.Add(numberBlock);
                 Grid.SetColumn(NameHolder, 0);
                 NameHolder.Children.Add(Rec);
                 Grid.SetColumn(Rec, 1);
@@ -144,14 +144,14 @@ namespace PerformanceAppraisal.UserControls
                     {
                         tb2.Text = "";
                     }
-                    Border borderr = new Border();
-                    borderr.BorderThickness = new Thickness(1, 0, 0, 1);
+                    Border border = new Border();
+                    border.BorderThickness = new Thickness(1, 0, 0, 1);
                     var bc = new BrushConverter();
-                    borderr.BorderBrush = (Brush)bc.ConvertFrom("#FFCBCBCB");
+                    border.BorderBrush = (Brush)bc.ConvertFrom("#FFCBCBCB");
                     NameHolder.Children.Add(tb2);
                     Grid.SetColumn(tb2, 1);
-                    NameHolder.Children.Add(borderr);
-                    Grid.SetColumn(borderr, 1);
+                    NameHolder.Children.Add(border);
+                    Grid.SetColumn(border, 1);
                     tb2.HorizontalAlignment = HorizontalAlignment.Center;
                 }
 
@@ -354,26 +354,26 @@ namespace PerformanceAppraisal.UserControls
                     for (int i = 0; i < MainGrid.RowDefinitions.Count(); i++)
                     {
 
-                        string valuess = null;
-                        bool ifadd = false;
+                        string rowValues = null;
+                        bool rowFilled = false;
                         for (int j = 0; j < 4; j++)
                         {
                             var tb = MainGrid.Children.Cast<UIElement>().First(e => Grid.GetRow(e) == i && Grid.GetColumn(e) == j) as TextBox;
                             if (!string.IsNullOrWhiteSpace(tb.Text.Trim()))
                             {
-                                ifadd = true;
+                                rowFilled = true;
                             }
                         }
-                        if (ifadd)
+                        if (rowFilled)
                         {
                             for (int j = 0; j < 4; j++)
                             {
                                 var tb = MainGrid.Children.Cast<UIElement>().First(e => Grid.GetRow(e) == i && Grid.GetColumn(e) == j) as TextBox;
-                                valuess = valuess + "(" + formid + "," + section.ToString() + "," + num.ToString() + ",'" + DataEncrypt.Encrypt(tb.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
+                                rowValues = rowValues + "(" + formid + "," + section.ToString() + "," + num.ToString() + ",'" + DataEncrypt.Encrypt(tb.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
                                 num++;
                             }
 
-                            values = values + valuess;
+                            values = values + rowValues;
                         }
                     }
                 }
