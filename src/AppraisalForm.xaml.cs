@@ -588,7 +588,7 @@ namespace PerformanceAppraisal
                 int totalheight = 60; //th height of the string texts for the category description
 
                 Categories cat = cats.Value;
-                Dictionary<int, questione> questions = cat.questions;
+                Dictionary<int, Question> questions = cat.questions;
                 Grid g = new Grid();
                 ColumnDefinition cd = new ColumnDefinition();
                 cd.Width = new GridLength(100, GridUnitType.Star);
@@ -634,9 +634,9 @@ namespace PerformanceAppraisal
                 //body
                 int optionCounter = 1;
                 int maxScore = 0;
-                foreach (KeyValuePair<int, questione> eca in questions)
+                foreach (KeyValuePair<int, Question> quests in questions)
                 {
-                    questione que = eca.Value;
+                    Question que = quests.Value;
 
                     RowDefinition rdef = new RowDefinition();
                     rdef.Height = new GridLength(OptionHeight);

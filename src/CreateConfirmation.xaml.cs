@@ -84,7 +84,6 @@ namespace PerformanceAppraisal
                             cmd.CommandText = "select email from accounts where emp = (@appraiser1)";
                             //SEND EMAIL CODE
                             Microsoft.Office.Interop.Outlook.Application outlookLogon;
-                            bool errorOut = true;
                             try
                             {
                                 object missing = System.Reflection.Missing.Value;
@@ -122,13 +121,11 @@ namespace PerformanceAppraisal
                                         break;
                                 }
 
-                                int length = oMsg.Body.Length + 1;
 
                                 oMsg.Save();
                                 oMsg.Send();
                                 oMsg = null;
                                 oApp = null;
-                                errorOut = false;
                                 MessageBox.Show("Form has been created and email has been successfully sent");
                             }
                             catch (System.Exception ex)

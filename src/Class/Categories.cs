@@ -4,22 +4,22 @@ public class Categories
 {
     public string Parameter { get; set; }
 
-    public Dictionary<int, questione> questions { get; set; }
+    public Dictionary<int, Question> questions { get; set; }
 
-    public Categories(string parameter, Dictionary<int, questione> questions)
+    public Categories(string parameter, Dictionary<int, Question> questions)
     {
         Parameter = parameter;
         this.questions = questions;
     }
 }
 
-public class questione
+public class Question
 {
     public string description { get; set; }
 
     public string Weightage { get; set; }
 
-    public questione(string description, string weightage)
+    public Question(string description, string weightage)
     {
         this.description = description;
         Weightage = weightage;

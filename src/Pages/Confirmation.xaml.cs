@@ -472,7 +472,6 @@ namespace PerformanceAppraisal.Pages
                     {
                         return;
                     }
-                    var notSent = true;
                     if (emailFound)
                     {
                         try
@@ -499,14 +498,12 @@ namespace PerformanceAppraisal.Pages
                                 oMsg.Body = "Please carry out the appraisal for "+ nameEmpRatee + " who is due for confirmation of employment and submit before the due date";
                             }
 
-                            int pos = (int)oMsg.Body.Length + 1;
                             oMsg.Save(); // saves the mail item into the draft folder
 
                             oMsg.Send();
                             // clean up
                             oMsg = null;
                             outlookApp = null;
-                            notSent = false;
                             MessageBox.Show("Email has been successfully sent");
                         }
                         catch (Exception)

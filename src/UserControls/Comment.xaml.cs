@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Data;
-using System.Data.SQLite;
 
 namespace PerformanceAppraisal.UserControls
 {

@@ -76,7 +76,7 @@ namespace PerformanceAppraisal.UserControls
   
             var x = 10;
             var a = cate.Value;
-            Dictionary<int, questione> questions = a.questions;
+            Dictionary<int, Question> questions = a.questions;
 
             ColumnDefinition newCol = new ColumnDefinition();
             newCol.Width = new GridLength(100, GridUnitType.Star);
@@ -126,9 +126,9 @@ namespace PerformanceAppraisal.UserControls
             var FilteredQuestionDT = shortendedQuestionDT.AsEnumerable().Where(dataRow =>  dataRow.Field<int>("Question") == gridnumber);
 
             int row = 1;
-            foreach (KeyValuePair<int, questione> question in questions)
+            foreach (KeyValuePair<int, Question> question in questions)
             {
-                questione q = question.Value;
+                Question q = question.Value;
                 RowDefinition rows = new RowDefinition();
                 rows.Height = new GridLength(OptionHeight, GridUnitType.Pixel);
                 QuestionGrid.RowDefinitions.Add(rows);

@@ -149,8 +149,6 @@ namespace PerformanceAppraisal.UserControls
                 }
 
 
-                var dtAssignment = dt.AsEnumerable().Where(myRow => myRow.Field<string>("appraiser1") == dr["num1"].ToString() && myRow.Field<string>("appraiser2") == dr["num2"].ToString() && myRow.Field<string>("appraiser3") == dr["num3"].ToString()
-                    && myRow.Field<string>("appraiser4") == dr["num4"].ToString()).OrderBy(myRow => myRow.Field<string>("department"));
 
 
                 string department = "";

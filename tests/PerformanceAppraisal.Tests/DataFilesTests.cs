@@ -22,7 +22,7 @@ namespace PerformanceAppraisal.Tests
             for (int type = 1; type <= 10; type++)
             {
                 Assert.NotEmpty(questions[type]);
-                foreach (questione option in questions[type].Values.SelectMany(c => c.questions.Values))
+                foreach (Question option in questions[type].Values.SelectMany(c => c.questions.Values))
                     Assert.All(option.Weightage.Split(new char[] { '-', ' ', '/', ',' }), w => Convert.ToInt32(w));
                 var grades = gradings[type];
                 var scores = Enumerable.Range(1, grades.Count).Select(i => grades[i].score).ToList();
