@@ -206,13 +206,13 @@ namespace PerformanceAppraisal
                     {
                         totalValue = DataEncrypt.Encrypt(Score.ToString(), DataEncrypt.pass);
                         percentageValue = DataEncrypt.Encrypt(Math.Round((Score / TScore * 100), 2).ToString() + "%", DataEncrypt.pass);
-                        ratingValue = DataEncrypt.Encrypt(RatingTxtblk.Text.ToString(), DataEncrypt.pass);
+                        ratingValue = DataEncrypt.Encrypt(RatingTxtblk.Text, DataEncrypt.pass);
                     }
                     else
                     {
                         totalValue = DataEncrypt.Encrypt("0", DataEncrypt.pass);
                         percentageValue = DataEncrypt.Encrypt("0%", DataEncrypt.pass);
-                        ratingValue = DataEncrypt.Encrypt(RatingTxtBox.Text.Trim().ToString(), DataEncrypt.pass);
+                        ratingValue = DataEncrypt.Encrypt(RatingTxtBox.Text.Trim(), DataEncrypt.pass);
                     }
                     string commentsValue = DataEncrypt.Encrypt(Commenttxtbox.Text.Trim(), DataEncrypt.pass);
                     progressBar pro = new progressBar();

@@ -80,7 +80,7 @@ namespace PerformanceAppraisal.AdminPages
 
                 if(dialog == MessageBoxResult.Yes)
                 {
-                    if(string.IsNullOrWhiteSpace(Usertxt.Text.ToString()))
+                    if(string.IsNullOrWhiteSpace(Usertxt.Text))
                     {
                         MessageBox.Show("Username cannot be empty");
                         return;
@@ -95,7 +95,7 @@ namespace PerformanceAppraisal.AdminPages
                             if (Usertxt.Text.Trim().ToLower() != row["UserName"].ToString().ToLower())
                             {
                                 comm.CommandText = "Select * from accounts where LOWER(username) = @lowername and emp >0";
-                                comm.Parameters.AddWithValue("@lowername", Usertxt.Text.Trim().ToString().ToLower());
+                                comm.Parameters.AddWithValue("@lowername", Usertxt.Text.Trim().ToLower());
                                 using(SQLiteDataReader reader = comm.ExecuteReader())
                                 {
                                     if (reader.Read())
@@ -107,8 +107,8 @@ namespace PerformanceAppraisal.AdminPages
                             }
 
                             comm.CommandText = "Update Accounts set username = @username,email = @email where emp = @emp";
-                            comm.Parameters.AddWithValue("@username", Usertxt.Text.Trim().ToString());
-                            comm.Parameters.AddWithValue("@email", Emailtxt.Text.Trim().ToString());
+                            comm.Parameters.AddWithValue("@username", Usertxt.Text.Trim());
+                            comm.Parameters.AddWithValue("@email", Emailtxt.Text.Trim());
                             comm.Parameters.AddWithValue("@emp", row["Emp"].ToString());
                             comm.ExecuteNonQuery();
                         }

@@ -33,12 +33,12 @@ namespace PerformanceAppraisal
             MessageBoxResult messageBoxResult = MessageBox.Show("Confirm?", "Caution", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning);
             if (messageBoxResult == System.Windows.MessageBoxResult.Yes)
             {
-                if (string.IsNullOrWhiteSpace(Usertxt.Text.ToString()))
+                if (string.IsNullOrWhiteSpace(Usertxt.Text))
                 {
                     System.Windows.MessageBox.Show("Username cannot be empty");
                     return;
                 }
-                else if (string.IsNullOrWhiteSpace(Emptxt.Text.ToString()))
+                else if (string.IsNullOrWhiteSpace(Emptxt.Text))
                 {
                     System.Windows.MessageBox.Show("Emp cannot be empty");
                     return;
@@ -49,7 +49,7 @@ namespace PerformanceAppraisal
                     using (var command = new SQLiteCommand("", conn))
                     {
                         conn.Open();
-                        command.CommandText = "Select * from accounts where LOWER(username) = '" + Usertxt.Text.Trim().ToString().ToLower().Replace("'", "''") + "'";
+                        command.CommandText = "Select * from accounts where LOWER(username) = '" + Usertxt.Text.Trim().ToLower().Replace("'", "''") + "'";
                         using (var reader = command.ExecuteReader())
                         {
                             if (reader.Read())
@@ -58,7 +58,7 @@ namespace PerformanceAppraisal
                                 return;
                             }
                         }
-                        command.CommandText = "Select * from accounts where LOWER(Emp) = '" + Emptxt.Text.Trim().ToString().ToLower().Replace("'", "''") + "'";
+                        command.CommandText = "Select * from accounts where LOWER(Emp) = '" + Emptxt.Text.Trim().ToLower().Replace("'", "''") + "'";
                         using (var reader = command.ExecuteReader())
                         {
                             if (reader.Read())
@@ -68,7 +68,7 @@ namespace PerformanceAppraisal
                             }
                         }
 
-                        command.CommandText = "Insert into accounts (Emp,username,email,Access,password) values ('" + Emptxt.Text.Trim().ToString().Replace("'", "''") + "','" + Usertxt.Text.Trim().ToString().Replace("'", "''") + "','" + Emailtxt.Text.Trim().ToString().Replace("'", "''") + "'," + ((ComboBoxItem)TypeBox.SelectedItem).Tag.ToString() + ",'" + Encryption.Encrypt("123", Encryption.pass) + "')";
+                        command.CommandText = "Insert into accounts (Emp,username,email,Access,password) values ('" + Emptxt.Text.Trim().Replace("'", "''") + "','" + Usertxt.Text.Trim().Replace("'", "''") + "','" + Emailtxt.Text.Trim().Replace("'", "''") + "'," + ((ComboBoxItem)TypeBox.SelectedItem).Tag.ToString() + ",'" + Encryption.Encrypt("123", Encryption.pass) + "')";
                         command.ExecuteNonQuery();
                         System.Windows.MessageBox.Show("Account created, Password: 123");
                         Close();

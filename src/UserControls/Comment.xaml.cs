@@ -111,7 +111,7 @@ namespace PerformanceAppraisal.UserControls
             }
             else
             {
-                string newstring = "(" + formid + "," + sectionNumber + ",0,'" + DataEncrypt.Encrypt(Commenttxtbox.Text.ToString(), DataEncrypt.pass).ToString() + "','" + (employee.EMPID ?? "").Replace("'", "''") + "')";
+                string newstring = "(" + formid + "," + sectionNumber + ",0,'" + DataEncrypt.Encrypt(Commenttxtbox.Text, DataEncrypt.pass) + "','" + (employee.EMPID ?? "").Replace("'", "''") + "')";
                 return newstring;
             }
         }

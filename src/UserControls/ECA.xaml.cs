@@ -287,11 +287,11 @@ namespace PerformanceAppraisal.UserControls
             if (level < 4)
             {
                 TextBox Score = TBList[10];
-                if (!string.IsNullOrWhiteSpace(Score.Text.ToString()))
+                if (!string.IsNullOrWhiteSpace(Score.Text))
                 {
                     try
                     {
-                        total += Convert.ToInt32(Score.Text.Trim().ToString());
+                        total += Convert.ToInt32(Score.Text.Trim());
                     }
                     catch
                     {
@@ -317,7 +317,7 @@ namespace PerformanceAppraisal.UserControls
                 {
                     if (TBList[i * 2 + j].IsHitTestVisible)
                     {
-                        ActivityStatement += "(" + formid + ",1," + (i * 2 + j).ToString() + ",'" + DataEncrypt.Encrypt(TBList[i * 2 + j].Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "')," ;
+                        ActivityStatement += "(" + formid + ",1," + (i * 2 + j).ToString() + ",'" + DataEncrypt.Encrypt(TBList[i * 2 + j].Text, DataEncrypt.pass) + "','" + employee.EMPID + "')," ;
                     }
                 }
 
@@ -329,7 +329,7 @@ namespace PerformanceAppraisal.UserControls
                 TextBox PositionRating = TBList[10];
                 if (!string.IsNullOrWhiteSpace(PositionRating.Text.Trim()))
                 {
-                    StatementColumn += "(" + formid + ",1,10,'" + DataEncrypt.Encrypt(PositionRating.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'),";
+                    StatementColumn += "(" + formid + ",1,10,'" + DataEncrypt.Encrypt(PositionRating.Text, DataEncrypt.pass) + "','" + employee.EMPID + "'),";
                 }
                 else
                 {
@@ -337,7 +337,7 @@ namespace PerformanceAppraisal.UserControls
                 }
             }
 
-            StatementColumn += "(" + formid + ",1,11,'" + DataEncrypt.Encrypt(Commenttxtbox.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'),";
+            StatementColumn += "(" + formid + ",1,11,'" + DataEncrypt.Encrypt(Commenttxtbox.Text, DataEncrypt.pass) + "','" + employee.EMPID + "'),";
 
             try
             {
@@ -354,11 +354,11 @@ namespace PerformanceAppraisal.UserControls
             var tb1 = sender as TextBox;
 
             TextBox Score = TBList[10];
-            if (!string.IsNullOrWhiteSpace(Score.Text.ToString()))
+            if (!string.IsNullOrWhiteSpace(Score.Text))
             {
                 try
                 {
-                    total += Convert.ToInt32(Score.Text.Trim().ToString());
+                    total += Convert.ToInt32(Score.Text.Trim());
                 }
                 catch
                 {

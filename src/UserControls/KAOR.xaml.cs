@@ -250,7 +250,7 @@ namespace PerformanceAppraisal.UserControls
             if (level < 4)
             {
                 TextBox tb = tblist[0];
-                return (tb.Text.Trim().ToString());
+                return tb.Text.Trim();
             }
             else
             {
@@ -262,12 +262,12 @@ namespace PerformanceAppraisal.UserControls
         {
             int total = 0;
             TextBox tb1 = sender as TextBox;
-            if (!string.IsNullOrWhiteSpace(tb1.Text.ToString()))
+            if (!string.IsNullOrWhiteSpace(tb1.Text))
             {
                
                         try
                         {
-                            total = total + Convert.ToInt32(tb1.Text.Trim().ToString());
+                            total = total + Convert.ToInt32(tb1.Text.Trim());
                         }
                         catch
                         {
@@ -339,9 +339,9 @@ namespace PerformanceAppraisal.UserControls
             if (level < 4)
             {
                 TextBox tblevel = tblist[0];
-                if (!string.IsNullOrWhiteSpace(tblevel.Text.Trim().ToString()))
+                if (!string.IsNullOrWhiteSpace(tblevel.Text.Trim()))
                 {
-                    values = values + "(" + formid + "," + section.ToString() + "," + "0" + ",'" + DataEncrypt.Encrypt(tblevel.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
+                    values = values + "(" + formid + "," + section.ToString() + "," + "0" + ",'" + DataEncrypt.Encrypt(tblevel.Text, DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
                 }
                 else
                 {
@@ -369,7 +369,7 @@ namespace PerformanceAppraisal.UserControls
                             for (int j = 0; j < 4; j++)
                             {
                                 var tb = MainGrid.Children.Cast<UIElement>().First(e => Grid.GetRow(e) == i && Grid.GetColumn(e) == j) as TextBox;
-                                rowValues = rowValues + "(" + formid + "," + section.ToString() + "," + num.ToString() + ",'" + DataEncrypt.Encrypt(tb.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
+                                rowValues = rowValues + "(" + formid + "," + section.ToString() + "," + num.ToString() + ",'" + DataEncrypt.Encrypt(tb.Text, DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
                                 num++;
                             }
 
@@ -378,7 +378,7 @@ namespace PerformanceAppraisal.UserControls
                     }
                 }
             }
-            values = values + "(" + formid + "," + section.ToString() + "," + "-1" + ",'" + DataEncrypt.Encrypt(Commenttxtbox.Text.ToString(), DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
+            values = values + "(" + formid + "," + section.ToString() + "," + "-1" + ",'" + DataEncrypt.Encrypt(Commenttxtbox.Text, DataEncrypt.pass) + "','" + employee.EMPID + "'" + "),";
             try
             {
                 values = values.Remove(values.Length - 1, 1);
