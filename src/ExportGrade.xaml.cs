@@ -552,7 +552,7 @@ namespace PerformanceAppraisal
                 Ranking3.CreateCell(9).SetCellValue("Total");
                 Ranking3.GetCell(9).CellStyle = Centerborder;
 
-                List<string> ABC = new List<string>()
+                List<string> columnLetters = new List<string>()
                     {
                         "K",
                         "L",
@@ -562,11 +562,11 @@ namespace PerformanceAppraisal
                         "P"
                     };
 
-                for (int k = 0; k < ABC.Count; k++)
+                for (int k = 0; k < columnLetters.Count; k++)
                 {
                     Ranking3.CreateCell(10 + k).SetCellType(CellType.Formula);
                     Ranking3.GetCell(10 + k).CellStyle = Centerborder;
-                    Ranking3.GetCell(10 + k).SetCellFormula("SUM(" + ABC[k] + (dt.Rows.Count + 8 + 1).ToString() + ":" + ABC[k] +
+                    Ranking3.GetCell(10 + k).SetCellFormula("SUM(" + columnLetters[k] + (dt.Rows.Count + 8 + 1).ToString() + ":" + columnLetters[k] +
                     (dt.Rows.Count + 8 + group.Rows.Count).ToString() + ")");
 
                 }
@@ -588,7 +588,7 @@ namespace PerformanceAppraisal
                 {
                     Ranking4.CreateCell(10 + k).SetCellType(CellType.Formula);
                     Ranking4.GetCell(10 + k).CellStyle = centerBorderPct;
-                    Ranking4.GetCell(10 + k).SetCellFormula("(" + ABC[k] + (dt.Rows.Count + group.Rows.Count + 8 + 1).ToString() + "/P" + (dt.Rows.Count + group.Rows.Count + 8 + 1).ToString() + ")");
+                    Ranking4.GetCell(10 + k).SetCellFormula("(" + columnLetters[k] + (dt.Rows.Count + group.Rows.Count + 8 + 1).ToString() + "/P" + (dt.Rows.Count + group.Rows.Count + 8 + 1).ToString() + ")");
                 }
 
                 XSSFCellStyle highlightStyle = (XSSFCellStyle)wb.CreateCellStyle();

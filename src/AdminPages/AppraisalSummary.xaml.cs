@@ -88,27 +88,27 @@ namespace PerformanceAppraisal.AdminPages
                 string A5 = "";
                 try
                 {
-                    A1 = stackpane.appraisers[0].Name.ToLower().ToString();
+                    A1 = stackpane.appraisers[0].Name.ToLower();
                 }
                 catch { }
                 try
                 {
-                    A2 = stackpane.appraisers[1].Name.ToLower().ToString();
+                    A2 = stackpane.appraisers[1].Name.ToLower();
                 }
                 catch { }
                 try
                 {
-                    A3 = stackpane.appraisers[2].Name.ToLower().ToString();
+                    A3 = stackpane.appraisers[2].Name.ToLower();
                 }
                 catch { }
                 try
                 {
-                    A4 = stackpane.appraisers[3].Name.ToLower().ToString();
+                    A4 = stackpane.appraisers[3].Name.ToLower();
                 }
                 catch { }
                 try
                 {
-                    A5 = stackpane.appraisers[4].Name.ToLower().ToString();
+                    A5 = stackpane.appraisers[4].Name.ToLower();
                 }
                 catch { }
                 if (A1.Contains(SearchTxtbox.Text.Trim().ToLower()) || A2.Contains(SearchTxtbox.Text.Trim().ToLower()) || A3.Contains(SearchTxtbox.Text.Trim().ToLower()) || A4.Contains(SearchTxtbox.Text.Trim().ToLower()) || A5.Contains(SearchTxtbox.Text.Trim().ToLower()) || stackpane.appraisee.Name.ToLower().Contains(SearchTxtbox.Text.Trim().ToLower()) || stackpane.appraisee.Dept.ToLower().Contains(SearchTxtbox.Text.Trim().ToLower()) || stackpane.appraisee.EMP.ToLower().Contains(SearchTxtbox.Text.Trim().ToLower()) || stackpane.appraisee.GroupName.ToLower().Contains(SearchTxtbox.Text.Trim().ToLower()))
@@ -348,9 +348,9 @@ namespace PerformanceAppraisal.AdminPages
                             dimg.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/Pictures/BlockView.png", UriKind.Relative));
                         }
                         Button deletebtn = new Button();
-                        Image diming = new Image();
-                        diming.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/Pictures/Delete.png", UriKind.Relative));
-                        deletebtn.Content = diming;
+                        Image delimg = new Image();
+                        delimg.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/Pictures/Delete.png", UriKind.Relative));
+                        deletebtn.Content = delimg;
                         deletebtn.Width = 35;
                         deletebtn.Background = new SolidColorBrush(System.Windows.Media.Colors.Transparent);
                         deletebtn.Margin = new Thickness(2, 2, 2, 2);
