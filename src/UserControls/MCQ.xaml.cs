@@ -31,8 +31,8 @@ namespace PerformanceAppraisal.UserControls
         {
             InitializeComponent();
             Dictionary<string, int> settings = new Dictionary<string, int>();
-            string path = System.IO.File.ReadAllText("Settings.txt");
-            settings = JsonConvert.DeserializeObject<Dictionary<string, int>>(path);
+            string json = System.IO.File.ReadAllText("Settings.txt");
+            settings = JsonConvert.DeserializeObject<Dictionary<string, int>>(json);
             int font = 0;
             if(settings.ContainsKey(employee.EMPID))
             {
@@ -74,7 +74,6 @@ namespace PerformanceAppraisal.UserControls
                     break;
             }
   
-            var x = 10;
             var a = cate.Value;
             Dictionary<int, Question> questions = a.questions;
 
@@ -104,7 +103,7 @@ namespace PerformanceAppraisal.UserControls
 
             //parameter title
             TextBlock title = new TextBlock();
-            title.Text = cate.Key.ToString() + "." + a.Parameter.ToString();
+            title.Text = cate.Key.ToString() + "." + a.Parameter;
             title.FontSize = TitleFont;
             title.HorizontalAlignment = HorizontalAlignment.Left;
             title.FontWeight = FontWeights.Bold;
@@ -133,7 +132,6 @@ namespace PerformanceAppraisal.UserControls
                 rows.Height = new GridLength(OptionHeight, GridUnitType.Pixel);
                 QuestionGrid.RowDefinitions.Add(rows);
 
-                x += OptionHeight;
 
                 Border grdborder = new Border();
 
@@ -178,7 +176,7 @@ namespace PerformanceAppraisal.UserControls
                             }
 
                             TextBlock weightage = new TextBlock();
-                            weightage.Text = weightages[k].ToString();
+                            weightage.Text = weightages[k];
                             weightage.FontSize = ScoreFont;
                             weightage.HorizontalAlignment = HorizontalAlignment.Center;
                             weightage.VerticalAlignment = VerticalAlignment.Center;
