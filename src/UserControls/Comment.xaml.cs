@@ -20,10 +20,10 @@ namespace PerformanceAppraisal.UserControls
         int formtype;
         int fontsize;
         int txtfontsize;
-        public Comment(string Title, String formid, int SectionNum, DataTable DT, int level, int formtype,bool viewing,int SwitchCase)
+        public Comment(string Title, String formid, int SectionNum, DataTable DT, int level, int formtype,bool viewing,int userChoice)
         {
             InitializeComponent();
-            switch (SwitchCase)
+            switch (userChoice)
             {
                 case 1: fontsize = 14;
                     this.HeaderBar.RowDefinitions[0].Height = new GridLength(30, GridUnitType.Pixel);

@@ -21,10 +21,10 @@ namespace PerformanceAppraisal.UserControls
         int txtfontsize;
         List<TextBox> TBList = new List<TextBox>();
 
-        public ECA(string formid,DataTable DT,int level,int type, List<string> appraisers,bool viewing,int SwitchCase)
+        public ECA(string formid,DataTable DT,int level,int type, List<string> appraisers,bool viewing,int userChoice)
         {
             InitializeComponent();
-            switch (SwitchCase)
+            switch (userChoice)
             {
                 case 1:
                     fontsize = 14; 

@@ -25,10 +25,10 @@ namespace PerformanceAppraisal.UserControls
         int section;
         List<TextBox> tblist = new List<TextBox>();
         AppraisalForm appraisalForm;
-        public KAOR(string formid, int section, DataTable DT, int level, AppraisalForm ap, int maxscore, List<string> appraisers, int SwitchCase,bool viewing)
+        public KAOR(string formid, int section, DataTable DT, int level, AppraisalForm ap, int maxscore, List<string> appraisers, int userChoice,bool viewing)
         {
             InitializeComponent();
-            switch (SwitchCase)
+            switch (userChoice)
             {
                 case 1:
                     fontsize = 14;

@@ -14,10 +14,10 @@ namespace PerformanceAppraisal.UserControls
     {
         private int fontsize;
         private int txtfontsize;
-        public Recommendation(Dictionary<string,int> recommendationDict, int level, int formtype, bool viewing, int SwitchCase)
+        public Recommendation(Dictionary<string,int> recommendationDict, int level, int formtype, bool viewing, int userChoice)
         {
             InitializeComponent();
-            switch(SwitchCase)
+            switch(userChoice)
             {
                 case 1:
                     this.fontsize = 14;
