@@ -86,7 +86,7 @@ namespace PerformanceAppraisal
 
         }
 
-        public void Button_Click(object sender, EventArgs e)
+        public void SaveClick(object sender, EventArgs e)
         {
             if (String.IsNullOrWhiteSpace(Appraiser1txt.Text))
             {

@@ -20,7 +20,7 @@ namespace PerformanceAppraisal
             InitializeComponent();
         }
 
-        private void Button1_Click(object sender, RoutedEventArgs e)
+        private void LoginClick(object sender, RoutedEventArgs e)
         {
             using (SQLiteConnection connection = new SQLiteConnection("Data Source = AppraisalDB"))
             {

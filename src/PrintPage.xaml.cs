@@ -37,7 +37,7 @@ namespace PerformanceAppraisal
         XSSFCellStyle DataCell;
         XSSFCellStyle AuthorCell;
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void SelectAllClick(object sender, RoutedEventArgs e)
         {
             foreach (var Child in LB.Items)
             {
@@ -50,7 +50,7 @@ namespace PerformanceAppraisal
             }
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void DeselectAllClick(object sender, RoutedEventArgs e)
         {
             foreach (var Child in LB.Items)
             {

@@ -180,7 +180,7 @@ namespace PerformanceAppraisal.AdminPages
             load();
         }
 
-        void BtnClick(object sender, EventArgs e)
+        void ChangePasswordClick(object sender, EventArgs e)
         {
             using(SQLiteConnection conn = new SQLiteConnection("Data Source = AppraisalDB")){
 

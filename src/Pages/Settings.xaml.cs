@@ -48,7 +48,7 @@ namespace PerformanceAppraisal.Pages
             }
         }
 
-        void BtnClick(object sender, EventArgs e)
+        void ChangePasswordClick(object sender, EventArgs e)
         {
             using(SQLiteConnection conn = new SQLiteConnection("Data Source = AppraisalDB")){ 
             
@@ -96,7 +96,7 @@ namespace PerformanceAppraisal.Pages
 
         private bool debounce = true;
 
-        void BtnClick1(object sender, EventArgs e)
+        void SaveClick(object sender, EventArgs e)
         {
             if(debounce)
             {

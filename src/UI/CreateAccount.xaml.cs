@@ -28,7 +28,7 @@ namespace PerformanceAppraisal
             }
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void CreateClick(object sender, RoutedEventArgs e)
         {
             MessageBoxResult messageBoxResult = MessageBox.Show("Confirm?", "Caution", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning);
             if (messageBoxResult == System.Windows.MessageBoxResult.Yes)
