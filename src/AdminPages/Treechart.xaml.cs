@@ -38,12 +38,6 @@ namespace PerformanceAppraisal.AdminPages
                         foreach (DataRow group in groups.Rows)
                         {
                             comm.Parameters.AddWithValue("@groupid", group["groupid"]);
-                            DataTable dt = new DataTable();
-                            comm.CommandText = "select * from appraisersassignment where groupid = @groupid";
-                            using (SQLiteDataAdapter da = new SQLiteDataAdapter(comm))
-                            {
-                                da.Fill(dt);
-                            }
                             DataTable dtAppraisers = new DataTable();
                             comm.CommandText = @"SELECT DISTINCT a.appraiser1 AS num1, a.appraiser2 AS num2, a.appraiser3 AS num3, a.appraiser4 AS num4, a.appraiser5 AS num5,
        e1.name AS appraiser1, e2.name AS appraiser2, e3.name AS appraiser3, e4.name AS appraiser4, e5.name AS appraiser5, a.groupid
@@ -59,7 +53,7 @@ namespace PerformanceAppraisal.AdminPages
                                 da.Fill(dtAppraisers);
                             }
                             comm.Parameters.Clear();
-                            TreePanel.Children.Add(new TreeChart(dt, group["name"].ToString(), dtAppraisers));
+                            TreePanel.Children.Add(new TreeChart(group["name"].ToString(), dtAppraisers));
                         }
                     }
                 }

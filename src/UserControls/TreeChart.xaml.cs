@@ -14,7 +14,7 @@ namespace PerformanceAppraisal.UserControls
     /// </summary>
     public partial class TreeChart : UserControl
     {
-        public TreeChart(DataTable dt, string name, DataTable dtAppraisers)
+        public TreeChart(string name, DataTable dtAppraisers)
         {
             InitializeComponent();
 
