@@ -95,7 +95,7 @@ namespace PerformanceAppraisal
                                 Microsoft.Office.Interop.Outlook.Application oApp = new Microsoft.Office.Interop.Outlook.Application();
 
                                 Microsoft.Office.Interop.Outlook.MailItem oMsg = (Microsoft.Office.Interop.Outlook.MailItem)(oApp.CreateItem(Microsoft.Office.Interop.Outlook.OlItemType.olMailItem));
-                                string mailto = "null@null.com";
+                                string mailto = "";
                                 using (SQLiteDataReader reader = cmd.ExecuteReader())
                                 {
 
@@ -107,7 +107,7 @@ namespace PerformanceAppraisal
                                         }
                                     }
                                 }
-                                oMsg.To = mailto;
+                                oMsg.To = mailto.TrimStart(';');
                                 switch (Convert.ToInt32(((ComboBoxItem)FormTypeCombo.SelectedItem).Tag))
                                 {
                                     case 9:

@@ -233,9 +233,11 @@ namespace PerformanceAppraisal
                         MemoryStream ms = new MemoryStream();
                         wb.Write(ms);
 
-                        FileStream file = new FileStream(sfd.FileName, System.IO.FileMode.Create);
-                        wb.Write(file);
-                        file.Close();
+                        using (FileStream file = new FileStream(sfd.FileName, System.IO.FileMode.Create))
+                        {
+                            wb.Write(file);
+                            file.Close();
+                        }
 
 
                         wb = null;
@@ -295,6 +297,8 @@ namespace PerformanceAppraisal
                 Centerborder.BorderBottom = BorderStyle.Medium;
                 Centerborder.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
                 Centerborder.VerticalAlignment = NPOI.SS.UserModel.VerticalAlignment.Center;
+                XSSFCellStyle ratingHeader = (XSSFCellStyle)wb.CreateCellStyle();
+                ratingHeader.CloneStyleFrom(Centerborder);
 
                 XSSFCellStyle grade = (XSSFCellStyle)wb.CreateCellStyle();
                 grade.BorderRight = BorderStyle.Medium;
@@ -302,6 +306,8 @@ namespace PerformanceAppraisal
                 grade.BorderTop = BorderStyle.Thin;
                 grade.BorderBottom = BorderStyle.Thin;
                 grade.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
+                XSSFCellStyle gradeHeader = (XSSFCellStyle)wb.CreateCellStyle();
+                gradeHeader.CloneStyleFrom(grade);
 
                 XSSFRow row = (XSSFRow)sheet.CreateRow(3);
 
@@ -318,18 +324,18 @@ namespace PerformanceAppraisal
                     CellRangeAddress mergedRegion = new CellRangeAddress(2, 3, k, k);
                     sheet.AddMergedRegion(mergedRegion);
                     row1.CreateCell(k).SetCellValue(dt.Columns[k].ColumnName.ToString());
-                    row1.GetCell(k).CellStyle = Centerborder;
+                    row1.GetCell(k).CellStyle = ratingHeader;
                     row1.GetCell(k).CellStyle.SetFont(fontRatingHeader);
 
                     row.CreateCell(k).SetCellValue(dt.Columns[k].ColumnName.ToString());
-                    row.GetCell(k).CellStyle = grade;
+                    row.GetCell(k).CellStyle = gradeHeader;
                     row.GetCell(k).CellStyle.BorderBottom = BorderStyle.Medium; ;
                 }
                 int j = 22;
                 for (int k = 0; k < 5; k++)
                 {
                     row1.CreateCell(j).SetCellValue("Appraiser " + (k + 1).ToString());
-                    row1.GetCell(j).CellStyle = Centerborder;
+                    row1.GetCell(j).CellStyle = ratingHeader;
                     row1.GetCell(j).CellStyle.SetFont(fontRatingHeader);
                     row1.GetCell(j).CellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
 

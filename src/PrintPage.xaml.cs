@@ -295,9 +295,11 @@ namespace PerformanceAppraisal
                     MemoryStream ms = new MemoryStream();
                     wb.Write(ms);
 
-                    FileStream file = new FileStream(saveFileDialog.FileName, FileMode.Create);
-                    wb.Write(file);
-                    file.Close();
+                    using (FileStream file = new FileStream(saveFileDialog.FileName, FileMode.Create))
+                    {
+                        wb.Write(file);
+                        file.Close();
+                    }
                     wb = null;
                     ms.Close();
                     ms.Dispose();
@@ -466,7 +468,7 @@ namespace PerformanceAppraisal
                             if (j == 0)
                             {
                                 Appraiser.CreateCell(4).SetCellValue(txt.Text);
-                                if (i == 0)
+                                if (i == 1)
                                 {
                                     Appraiser.GetCell(4).CellStyle = appraisertitleGridStyle;
                                     Appraiser.GetCell(4).CellStyle.SetFont(AppraiserBoldfont);
@@ -489,7 +491,7 @@ namespace PerformanceAppraisal
                             else
                             {
                                 Appraiser.CreateCell(6 + j).SetCellValue(txt.Text);
-                                if (i == 0)
+                                if (i == 1)
                                 {
                                     Appraiser.GetCell(6 + j).CellStyle = appraisertitleGridStyle;
                                     Appraiser.GetCell((6 + j)).CellStyle.SetFont(AppraiserBoldfont);

@@ -203,7 +203,7 @@ namespace PerformanceAppraisal.AdminPages
         }
         private void Appraiser_leave(object sender, RoutedEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
         private void loadCompleted() 
         {

@@ -115,6 +115,8 @@ namespace PerformanceAppraisal
                 {
                     var command = new SQLiteCommand(SQLAttach, conn);
                     command.ExecuteNonQuery();
+                    //nothing is kept unless the session, its forms and their appraisers all go through
+                    SQLiteTransaction transaction = conn.BeginTransaction();
 
                     command.CommandText = insertform;
                     command.ExecuteNonQuery();
@@ -180,6 +182,7 @@ namespace PerformanceAppraisal
                             var emp = Convert.ToDouble(AttendanceAndLeaveDT.Rows[i][0]);
                             if (!string.IsNullOrWhiteSpace(AttendanceAndLeaveDT.Rows[i][4].ToString()))
                             {
+                                IA = IA || !double.TryParse(AttendanceAndLeaveDT.Rows[i][4].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out _);
                                 updateforms = updateforms + " when " + FormatEmp(emp) + " then " + Convert.ToDouble(AttendanceAndLeaveDT.Rows[i][4], CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
                             }
                         }
@@ -333,11 +336,14 @@ namespace PerformanceAppraisal
 
                         command.CommandText = insertappraisers;
                         command.ExecuteNonQuery();
+                        transaction.Commit();
 
                     }
                     catch (Exception ex)
                     {
+                        transaction.Rollback();
                         System.Windows.MessageBox.Show(ex.ToString());
+                        return;
                     }
                 }
                 finally

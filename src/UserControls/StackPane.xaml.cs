@@ -233,7 +233,7 @@ namespace PerformanceAppraisal.UserControls
 
         private void Appraiser_leave(object sender, RoutedEventArgs e)
         {
-            Mouse.OverrideCursor = Cursors.Arrow;
+            Mouse.OverrideCursor = null;
         }
     }
 

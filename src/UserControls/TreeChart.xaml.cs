@@ -45,7 +45,8 @@ namespace PerformanceAppraisal.UserControls
                     {
                         RowDefinition row = new RowDefinition();
                         row.Height = new GridLength(35);
-                        this.grid.RowDefinitions.Add(row);
+                        if (rowIndex >= this.grid.RowDefinitions.Count)
+                            this.grid.RowDefinitions.Add(row);
 
 
                         Label lbl = new Label();
@@ -163,7 +164,8 @@ namespace PerformanceAppraisal.UserControls
 
                         RowDefinition row = new RowDefinition();
                         row.Height = new GridLength(35);
-                        this.grid.RowDefinitions.Add(row);
+                        if (rowIndex >= this.grid.RowDefinitions.Count)
+                            this.grid.RowDefinitions.Add(row);
 
 
                         Label lblDepartment = new Label();
@@ -187,7 +189,8 @@ namespace PerformanceAppraisal.UserControls
 
                     RowDefinition row1 = new RowDefinition();
                     row1.Height = new GridLength(35);
-                    this.grid.RowDefinitions.Add(row1);
+                    if (rowIndex >= this.grid.RowDefinitions.Count)
+                        this.grid.RowDefinitions.Add(row1);
                     rowIndex++;
                 }
 
